@@ -1,0 +1,14 @@
+namespace com.alremex.jbj
+{
+    /// <summary>
+    /// Something that a block can carry.
+    /// </summary>
+    public interface ICarryable
+    {
+        Block Carrier
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace com.alremex.meat
+{
+    /// <summary>
+    /// Screen orientation for the whole game.
+    /// </summary>
+    public enum Orientation
+    {
+        Landscape,
+        Portrait
+    }
+}

@@ -1,0 +1,33 @@
+namespace com.alremex.meat.input
+{
+    /// <summary>
+    /// Ways an on-screen analog stick can be positioned relative to the touch.
+    /// </summary>
+    public enum VirtualAnalogStickType
+    {
+        Fixed,
+        Floating,
+        Elastic,
+        StickyElastic
+    }
+
+    /// <summary>
+    /// Buttons a virtual controller can report; None marks no button.
+    /// </summary>
+    public enum VirtualButtons
+    {
+        None,
+        Left,
+        Right,
+        Up,
+        Down,
+        A,
+        B,
+        C,
+        D,
+        ShoulderLeft,
+        ShoulderRight,
+        ThumbstickLeft,
+        ThumbstickRight
+    }
+}
