@@ -915,18 +915,18 @@ namespace com.alremex.generic
             int new_selected_option = 0;
             switch (action)
             {
-                case Canvas.LEFT:
+                case Movie.LEFT:
                     if (CurrentSelectionIsAdjustable)
                     {
                         adjustment_delegate(CurrentSelection.ID, -1);
                         MEAT.Platform.MediaInterface.Play(AudioAdjustOption, 1, (float)AudioVolume);
                     }
                     break;
-                case Canvas.UP:
-                case Canvas.DOWN:
+                case Movie.UP:
+                case Movie.DOWN:
                     // Only UP and DOWN move the selection; LEFT and RIGHT only call the adjust
                     // delegate for adjustable options.
-                    new_selected_option = action == Canvas.UP ? -1 : 1;
+                    new_selected_option = action == Movie.UP ? -1 : 1;
                     if ((scrollmode & SCROLLMODE_CROPPED) == 0)
                     {
                         changeSelectedOptionStatic(new_selected_option);
@@ -936,15 +936,15 @@ namespace com.alremex.generic
                         changeSelectedOptionScrolling(new_selected_option);
                     }
                     break;
-                case Canvas.RIGHT:
+                case Movie.RIGHT:
                     if (CurrentSelectionIsAdjustable)
                     {
                         adjustment_delegate(CurrentSelection.ID, 1);
                         MEAT.Platform.MediaInterface.Play(AudioAdjustOption, 1, (float)AudioVolume);
                     }
                     break;
-                case Canvas.FIRE:
-                case Canvas.GAME_A:
+                case Movie.FIRE:
+                case Movie.GAME_A:
                     optionActivated(selected_option);
                     break;
                 default:
@@ -1228,7 +1228,7 @@ namespace com.alremex.generic
                 {
                     if (autorepeat())
                     {
-                        this.keyDown(Canvas.UP);
+                        this.keyDown(Movie.UP);
                         return(true);
                     }
                 }
@@ -1236,7 +1236,7 @@ namespace com.alremex.generic
                 {
                     if (autorepeat())
                     {
-                        this.keyDown(Canvas.DOWN);
+                        this.keyDown(Movie.DOWN);
                         return(true);
                     }
                 }
@@ -1472,11 +1472,11 @@ namespace com.alremex.generic
                         case ID_HOTSPOT_UP:
                             // Up and down step once at once on press; left and right only record
                             // the hold.
-                            this.keyDown(Canvas.UP);
+                            this.keyDown(Movie.UP);
                             hotspot_up_held = true;
                             return true;
                         case ID_HOTSPOT_DOWN:
-                            this.keyDown(Canvas.DOWN);
+                            this.keyDown(Movie.DOWN);
                             hotspot_down_held = true;
                             return true;
                     }
@@ -1515,12 +1515,12 @@ namespace com.alremex.generic
                 {
                     if (dy > 0)
                     {
-                        keyDown(Canvas.UP);
+                        keyDown(Movie.UP);
                         swipeheld_up = true;
                     }
                     else
                     {
-                        keyDown(Canvas.DOWN);
+                        keyDown(Movie.DOWN);
                         swipeheld_down = true;
                     }
                     swiped = true;

@@ -48,6 +48,8 @@ namespace com.alremex.meat
         public const int SEQUENCE = 2;
         public const int RANDOM_LOOPED = 3;
         public const int RANDOM = 4;
+        public const int ANIM_LINEAR = LOOP;
+        public const int ANIM_CHOOSE_RANDOM_SEQUENCE = RANDOM;
 
         /// <summary>
         /// A special constant used to cause an actor to play its entire sequence once and completely stop.

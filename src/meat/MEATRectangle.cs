@@ -37,6 +37,11 @@ namespace com.alremex.meat
 		/// </summary>
 		private int WIDTH  = 2;
 		private int HEIGHT = 3;
+		public const int X_VALUE = 0;
+		public const int Y_VALUE = 1;
+		public const int WIDTH_VALUE = 2;
+		public const int HEIGHT_VALUE = 3;
+		public enum Key { X, Y, WIDTH, HEIGHT }
 		
 		public MEATRectangle(float x, float y, float width, float height)
 		{

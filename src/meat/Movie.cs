@@ -94,6 +94,10 @@ namespace com.alremex.meat
 		public const int TRIGGER_RIGHT = 17;
 		public const int SHOULDER_LEFT = 18;
 		public const int SHOULDER_RIGHT = 19;
+		public const int KEY_UP = UP;
+		public const int KEY_DOWN = DOWN;
+		public const int KEY_LEFT = LEFT;
+		public const int KEY_RIGHT = RIGHT;
 
 		/**
 		 * Int representing a key button.

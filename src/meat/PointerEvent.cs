@@ -12,6 +12,20 @@ namespace com.alremex.meat
 		public const int POINTER_PRESSED = 4;
 		public const int POINTER_ENTER = 8;
 		public const int POINTER_EXIT = 16;
+		/// <summary>
+		/// The names the scenes, menus and controllers test, as the events the platform sends:
+		/// a drag arrives as a move, and a move onto a new sprite as an enter.
+		/// </summary>
+		public const int PRESSED = POINTER_PRESSED;
+		public const int RELEASED = POINTER_RELEASED;
+		public const int MOVED = POINTER_MOVED;
+		public const int OVER = POINTER_ENTER;
+		public const int OUT = POINTER_EXIT;
+		public const int DRAGGED = POINTER_MOVED;
+		public const int SLID = POINTER_ENTER;
+		public const int POINTER_DRAGGED = POINTER_MOVED;
+		public const int D = POINTER_PRESSED;
+		public const int R = POINTER_RELEASED;
 
 		public int X;
 		public int Y;

@@ -22,6 +22,11 @@ namespace com.alremex.meat
     {
         public static bool LEGACY_POINTER_EVENTS = false;
         public const int ALWAYS = 804001;
+        /// <summary>
+        /// loc[] indexes.
+        /// </summary>
+        public const int X = Movie.X;
+        public const int Y = Movie.Y;
         public const int NEVER = 0;
         public static int ONCE = 1;
         public int redraw_mode = ALWAYS;

@@ -19,6 +19,10 @@ namespace com.alremex.meat
         private const int DECAY = 0;
         private const int TIMER = 1;
         private const int SPRITE_ID = 2;
+        /// <summary>
+        /// The ID of a sprite that was never given one.
+        /// </summary>
+        public const short NO_ID = 0;
         private const int CENTER = 1613857;
         private const int LIMITS = 1613858;
         private const int BOUNDS = 1613859;

@@ -22,6 +22,11 @@ namespace com.alremex.meat.gameutil
 		public const int LONG = 0;
 		
 		public const int SHORT = 1;
+
+		/// <summary>
+		/// Shows only the digits the number needs.
+		/// </summary>
+		public const int ShowDigits = SHORT;
 		
 		public const int WRAP = 2;
 

@@ -8,7 +8,11 @@ namespace com.alremex.meat.input
         Fixed,
         Floating,
         Elastic,
-        StickyElastic
+        StickyElastic,
+        /// <summary>
+        /// The type a stick has until one is set.
+        /// </summary>
+        Default = Fixed
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ namespace com.alremex.meat.motion
     /// </summary>
     public class BrownianMotion : com.alremex.meat.motion.Motion
     {
-        private com.alremex.meat.motion.MEATVector vector;
+        private com.alremex.meat.MEATVector vector;
         /// <summary>
         /// Counts updates since the last start; reaching time_limit stops the motion.
         /// </summary>
@@ -62,7 +62,7 @@ namespace com.alremex.meat.motion
         /// <param name="direction">
         /// moving range defined in which direction
         /// </param>
-        override public void Initialize(com.alremex.meat.base_framework.Sprite sprite, com.alremex.meat.motion.Directions direction) {
+        override public void Initialize(com.alremex.meat.Sprite sprite, com.alremex.meat.Directions direction) {
             base.Initialize(sprite, direction);
 
             // Only all-direction motion needs a heading vector, and an existing one is kept across

@@ -14,10 +14,10 @@ namespace com.alremex.meat.motion
         private float radius;
         private float centre = float.MinValue;
 
-        private com.alremex.meat.animation.Tween tween_radius;
-        private com.alremex.meat.animation.Tween tween_centre;
-        private com.alremex.meat.animation.Tween tween_velocity;
-        private com.alremex.meat.animation.Tween tween_position;
+        private com.alremex.meat.Tween tween_radius;
+        private com.alremex.meat.Tween tween_centre;
+        private com.alremex.meat.Tween tween_velocity;
+        private com.alremex.meat.Tween tween_position;
         
         private static com.alremex.meat.util.ObjectPool<ElipticalMotion> pool;
 
@@ -26,7 +26,7 @@ namespace com.alremex.meat.motion
             pos[0] = Int32.MinValue;
         }
 
-        override public void Initialize(com.alremex.meat.base_framework.Sprite sprite, com.alremex.meat.motion.Directions direction) {
+        override public void Initialize(com.alremex.meat.Sprite sprite, com.alremex.meat.Directions direction) {
             base.Initialize(sprite, direction);
             
             //position angle starts at origin / zero
@@ -50,7 +50,7 @@ namespace com.alremex.meat.motion
         }
 
 
-        public com.alremex.meat.animation.Tween TweenCentre {
+        public com.alremex.meat.Tween TweenCentre {
             set {
                 tween_centre = value;
             }
@@ -59,7 +59,7 @@ namespace com.alremex.meat.motion
             }
         }
 
-        public com.alremex.meat.animation.Tween TweenRadius {
+        public com.alremex.meat.Tween TweenRadius {
             set {
                 tween_radius = value;
             }
@@ -68,7 +68,7 @@ namespace com.alremex.meat.motion
             }
         }
 
-        public com.alremex.meat.animation.Tween TweenVelocity {
+        public com.alremex.meat.Tween TweenVelocity {
             set {
                 tween_velocity = value;
             }
@@ -77,7 +77,7 @@ namespace com.alremex.meat.motion
             }
         }
 
-        public com.alremex.meat.animation.Tween TweenPosition {
+        public com.alremex.meat.Tween TweenPosition {
             set {
                 tween_position = value;
             }

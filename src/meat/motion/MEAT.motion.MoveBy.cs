@@ -723,7 +723,7 @@ namespace com.alremex.meat.motion
         }
 
 
-        public override Motion.Directions SupportedDirections
+        public override Directions SupportedDirections
         {
             get { return Directions.Horizontal | Directions.Vertical; }
         }

@@ -9,12 +9,12 @@ namespace com.alremex.meat.motion
 
         #region Data members
 
-        protected com.alremex.meat.base_framework.Sprite sprite;
+        protected com.alremex.meat.Sprite sprite;
         protected float velocity;
         protected float min_range;
         protected float max_range;
         protected int state;
-        protected Actions action = com.alremex.meat.motion.Actions.Continue;
+        protected Actions action = com.alremex.meat.Actions.Continue;
         protected Directions direction;
         /// <summary>
         /// storage
@@ -27,6 +27,14 @@ namespace com.alremex.meat.motion
 
         #endregion
 
+        /// <summary>
+        /// The acceleration modes that Board sets by number: ADD is MoveBy's gravity mode and
+        /// MULTIPLY its thrust mode.
+        /// </summary>
+        public static class Mode {
+            public const int ADD = MoveBy.ACCELERATION_MODE_GRAVITY;
+            public const int MULTIPLY = MoveBy.ACCELERATION_MODE_THRUST;
+        }
 
         public Motion() {
             // int.MinValue and int.MaxValue mean no range limit; subclasses test for these exact
@@ -41,19 +49,19 @@ namespace com.alremex.meat.motion
         protected void ActivateNextMotion() {
             if (next == null) return;
             switch (direction) {
-                case com.alremex.meat.motion.Directions.Horizontal:
+                case com.alremex.meat.Directions.Horizontal:
                     sprite.HMotion = next;
                     break;
-                case com.alremex.meat.motion.Directions.Vertical:
+                case com.alremex.meat.Directions.Vertical:
                     sprite.VMotion = next;
                     break;
-                case com.alremex.meat.motion.Directions.All:
+                case com.alremex.meat.Directions.All:
                     sprite.Motion = next;
                     break;
             }
         }
 
-        public virtual void Initialize(com.alremex.meat.base_framework.Sprite sprite, Directions direction) {
+        public virtual void Initialize(com.alremex.meat.Sprite sprite, Directions direction) {
             this.sprite = sprite;
             this.direction = direction;
         }

@@ -7,7 +7,7 @@ namespace com.alremex.meat.particles
     /// inactive emitters, both kept as doubly linked lists through next and previous; emitter_main
     /// holds particles added directly and is never stashed.
     /// </summary>
-    public class ParticleSystem : com.alremex.meat.base_framework.Sprite {
+    public class ParticleSystem : com.alremex.meat.Sprite {
         // Class Variables
         private static int initial_capacity = 0;
 
@@ -16,12 +16,12 @@ namespace com.alremex.meat.particles
 	    public const int ANIMATION_RANDOMIZE = 1;
     
         // Instance Variables
-        private com.alremex.meat.base_framework.Drawable drawable;
+        private com.alremex.meat.Drawable drawable;
         private int n_generated  = 0;  // number of particles generated
         private int n_destroyed  = 0;  // number of particles destroyed
         private int n_active     = 0;  // number of particles currently generating each frame
         private bool initialized = false;
-        private com.alremex.meat.motion.MEATVector vector;
+        private com.alremex.meat.MEATVector vector;
 
         // Class Variables
         private static int particle_count       = 0;  // an arbitrary count of the number of particles in in this object (in a linked list).
@@ -135,7 +135,7 @@ namespace com.alremex.meat.particles
             emitter_main.IsPermanent = true;
             emitter_main.Activate(this);
             last_update = DateTime.Now;
-            vector = new com.alremex.meat.motion.MEATVector(1,0);
+            vector = new com.alremex.meat.MEATVector(1,0);
         }
         
         /// <summary>
@@ -252,7 +252,7 @@ namespace com.alremex.meat.particles
                 MEAT.Platform.Debug("Created " + particle_count + " particles.");
         }
 
-        public override bool drawToScreen(float h, float v, com.alremex.meat.platform.Graphics g) {
+        public override bool drawToScreen(float h, float v, com.alremex.meat.Graphics g) {
             // The cast assumes the platform graphics object is the XNA one; any other
             // implementation throws InvalidCastException here.
             com.alremex.meat.platform.xna.XnaGraphics x = (com.alremex.meat.platform.xna.XnaGraphics)g;
@@ -265,7 +265,7 @@ namespace com.alremex.meat.particles
             g.Opacity = 1;
             g.ScaleX = 1;
             g.ScaleX = 1;
-            g.Tint = com.alremex.meat.ui.MEATColor.White;
+            g.Tint = com.alremex.meat.MEATColor.White;
 
             return true;
         }
@@ -305,7 +305,7 @@ namespace com.alremex.meat.particles
     		return p;
         }
 
-        override public com.alremex.meat.animation.Actor Actor {
+        override public com.alremex.meat.Actor Actor {
             get {
                 return base.Actor;
             }

@@ -16,6 +16,11 @@ namespace com.alremex.meat.platform.xna
         #region Fields
 
         /// <summary>
+        /// The frames per second that the movies run their simulation at (MenuMovie sets 60).
+        /// </summary>
+        public const int SIM_RATE = 60;
+
+        /// <summary>
         /// Created by type name on the first Initialize, then driven from Update and Draw.
         /// </summary>
         private Movie movie;
@@ -181,7 +186,7 @@ namespace com.alremex.meat.platform.xna
             }
         }
 
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             base.OnExiting(sender, args);
             MEAT.Platform.Debug("MEATGame.OnExiting Called (" + GetHashCode() + ")");

@@ -564,11 +564,11 @@ namespace com.alremex.meat.platform.xna
 				// Starting from None means clearing a flag in the transformation also removes that
 				// flip.
 				spriteeffect = SpriteEffects.None;
-				if((transformation & GraphicTransformations.FLIP_HORIZONTAL) > 0)
+				if((transformation & GraphicTransformations.FlipHorizontal) > 0)
 				{
 					spriteeffect |= SpriteEffects.FlipHorizontally;
 				}
-				if((transformation & GraphicTransformations.FLIP_VERTICAL) > 0)
+				if((transformation & GraphicTransformations.FlipVertical) > 0)
 				{
 					spriteeffect |= SpriteEffects.FlipVertically;
 				}

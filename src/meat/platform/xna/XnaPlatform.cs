@@ -97,43 +97,43 @@ namespace com.alremex.meat.platform.xna
                 case Keys.None:
                     return 8;
                 case Keys.Up:
-                    return Button.UP;
+                    return Movie.UP;
                 case Keys.Left:
-                    return Button.LEFT;
+                    return Movie.LEFT;
                 case Keys.Right:
-                    return Button.RIGHT;
+                    return Movie.RIGHT;
                 case Keys.Down:
-                    return Button.DOWN;
+                    return Movie.DOWN;
                 case Keys.D0:
                 case Keys.NumPad0:
-                    return Button.NUM0;
+                    return Movie.KEY_NUM0;
                 case Keys.D1:
                 case Keys.NumPad1:
-                    return Button.NUM1;
+                    return Movie.KEY_NUM1;
                 case Keys.D2:
                 case Keys.NumPad2:
-                    return Button.NUM2;
+                    return Movie.KEY_NUM2;
                 case Keys.D3:
                 case Keys.NumPad3:
-                    return Button.NUM3;
+                    return Movie.KEY_NUM3;
                 case Keys.D4:
                 case Keys.NumPad4:
-                    return Button.NUM4;
+                    return Movie.KEY_NUM4;
                 case Keys.D5:
                 case Keys.NumPad5:
-                    return Button.NUM5;
+                    return Movie.KEY_NUM5;
                 case Keys.D6:
                 case Keys.NumPad6:
-                    return Button.NUM6;
+                    return Movie.KEY_NUM6;
                 case Keys.D7:
                 case Keys.NumPad7:
-                    return Button.NUM7;
+                    return Movie.KEY_NUM7;
                 case Keys.D8:
                 case Keys.NumPad8:
-                    return Button.NUM8;
+                    return Movie.KEY_NUM8;
                 case Keys.D9:
                 case Keys.NumPad9:
-                    return Button.NUM9;
+                    return Movie.KEY_NUM9;
             }
             // The offset is taken from Keys.A, which relies on A..Z being consecutive in the Keys
             // enum.
@@ -158,13 +158,13 @@ namespace com.alremex.meat.platform.xna
                 case VirtualButtons.D:
                     return 12;
                 case VirtualButtons.Left:
-                    return Button.LEFT;
+                    return Movie.LEFT;
                 case VirtualButtons.Right:
-                    return Button.RIGHT;
+                    return Movie.RIGHT;
                 case VirtualButtons.Up:
-                    return Button.UP;
+                    return Movie.UP;
                 case VirtualButtons.Down:
-                    return Button.DOWN;
+                    return Movie.DOWN;
                 case VirtualButtons.ShoulderLeft:
                     return 18;
                 case VirtualButtons.ShoulderRight:
@@ -202,13 +202,13 @@ namespace com.alremex.meat.platform.xna
             case Buttons.LeftTrigger:
                 return 8;
             case Buttons.DPadLeft:
-                return Button.LEFT;
+                return Movie.LEFT;
             case Buttons.DPadRight:
-                return Button.RIGHT;
+                return Movie.RIGHT;
             case Buttons.DPadUp:
-                return Button.UP;
+                return Movie.UP;
             case Buttons.DPadDown:
-                return Button.DOWN;
+                return Movie.DOWN;
             case Buttons.Start:
                 return 82;
             default:
@@ -234,7 +234,7 @@ namespace com.alremex.meat.platform.xna
             }
             // Directions and the generic codes 8, 15 and 17 pass through unchanged, before any raw
             // Keys cases can reinterpret them.
-            if (k == Button.LEFT || k == Button.RIGHT || k == Button.UP || k == Button.DOWN || k == 8 || k == 15 || k == 17) {
+            if (k == Movie.LEFT || k == Movie.RIGHT || k == Movie.UP || k == Movie.DOWN || k == 8 || k == 15 || k == 17) {
                 return k;
             }
             switch (k)
@@ -257,25 +257,25 @@ namespace com.alremex.meat.platform.xna
                 case (int) Keys.Enter:
                     return 8;
                 case (int) Keys.Up:
-                    return Button.UP;
+                    return Movie.UP;
                 case (int) Keys.Down:
-                    return Button.DOWN;
+                    return Movie.DOWN;
                 case (int) Keys.Left:
-                    return Button.LEFT;
+                    return Movie.LEFT;
                 case (int) Keys.Right:
-                    return Button.RIGHT;
+                    return Movie.RIGHT;
                 case (int) Keys.Space:
                     return 8;
 
                 // Keys Laid out in a d-pad fashion.
                 case 52: // left
-                    return Button.LEFT;
+                    return Movie.LEFT;
                 case 54: // right
-                    return Button.RIGHT;
+                    return Movie.RIGHT;
                 case 50: // top
-                    return Button.UP;
+                    return Movie.UP;
                 case 56: // bottom
-                    return Button.DOWN;
+                    return Movie.DOWN;
                 case 53: // center
                     return 8;
 
@@ -438,33 +438,33 @@ namespace com.alremex.meat.platform.xna
             Movie movie = Movie.movie;
             if (x < -ThumbstickThresholdX) {
                 thumbstick_keydown_h = true;
-                if (!keymap_generic[Button.LEFT]) {
-                    movie.keyDown(Button.LEFT);
-                    keymap_generic[Button.LEFT] = true;
+                if (!keymap_generic[Movie.LEFT]) {
+                    movie.keyDown(Movie.LEFT);
+                    keymap_generic[Movie.LEFT] = true;
                 }
-                if (keymap_generic[Button.RIGHT]) {
-                    movie.keyUp(Button.RIGHT);
-                    keymap_generic[Button.RIGHT] = false;
+                if (keymap_generic[Movie.RIGHT]) {
+                    movie.keyUp(Movie.RIGHT);
+                    keymap_generic[Movie.RIGHT] = false;
                 }
             } else if (x > ThumbstickThresholdX) {
                 thumbstick_keydown_h = true;
-                if (!keymap_generic[Button.RIGHT]) {
-                    movie.keyDown(Button.RIGHT);
-                    keymap_generic[Button.RIGHT] = true;
+                if (!keymap_generic[Movie.RIGHT]) {
+                    movie.keyDown(Movie.RIGHT);
+                    keymap_generic[Movie.RIGHT] = true;
                 }
-                if (keymap_generic[Button.LEFT]) {
-                    movie.keyUp(Button.LEFT);
-                    keymap_generic[Button.LEFT] = false;
+                if (keymap_generic[Movie.LEFT]) {
+                    movie.keyUp(Movie.LEFT);
+                    keymap_generic[Movie.LEFT] = false;
                 }
             } else {
-                if (keymap_generic[Button.LEFT] && thumbstick_keydown_h) {
-                    movie.keyUp(Button.LEFT);
-                    keymap_generic[Button.LEFT] = false;
+                if (keymap_generic[Movie.LEFT] && thumbstick_keydown_h) {
+                    movie.keyUp(Movie.LEFT);
+                    keymap_generic[Movie.LEFT] = false;
                     thumbstick_keydown_h = false;
                 }
-                if (keymap_generic[Button.RIGHT] && thumbstick_keydown_h) {
-                    movie.keyUp(Button.RIGHT);
-                    keymap_generic[Button.RIGHT] = false;
+                if (keymap_generic[Movie.RIGHT] && thumbstick_keydown_h) {
+                    movie.keyUp(Movie.RIGHT);
+                    keymap_generic[Movie.RIGHT] = false;
                     thumbstick_keydown_h = false;
                 }
             }
@@ -478,33 +478,33 @@ namespace com.alremex.meat.platform.xna
             Movie movie = Movie.movie;
             if (y < -ThumbstickThresholdY) {
                 thumbstick_keydown_v = true;
-                if (!keymap_generic[Button.DOWN]) {
-                    movie.keyDown(Button.DOWN);
-                    keymap_generic[Button.DOWN] = true;
+                if (!keymap_generic[Movie.DOWN]) {
+                    movie.keyDown(Movie.DOWN);
+                    keymap_generic[Movie.DOWN] = true;
                 }
-                if (keymap_generic[Button.UP]) {
-                    movie.keyUp(Button.UP);
-                    keymap_generic[Button.UP] = false;
+                if (keymap_generic[Movie.UP]) {
+                    movie.keyUp(Movie.UP);
+                    keymap_generic[Movie.UP] = false;
                 }
             } else if (y > ThumbstickThresholdY) {
                 thumbstick_keydown_v = true;
-                if (!keymap_generic[Button.UP]) {
-                    movie.keyDown(Button.UP);
-                    keymap_generic[Button.UP] = true;
+                if (!keymap_generic[Movie.UP]) {
+                    movie.keyDown(Movie.UP);
+                    keymap_generic[Movie.UP] = true;
                 }
-                if (keymap_generic[Button.DOWN]) {
-                    movie.keyUp(Button.DOWN);
-                    keymap_generic[Button.DOWN] = false;
+                if (keymap_generic[Movie.DOWN]) {
+                    movie.keyUp(Movie.DOWN);
+                    keymap_generic[Movie.DOWN] = false;
                 }
             } else {
-                if (keymap_generic[Button.DOWN] && thumbstick_keydown_v) {
-                    movie.keyUp(Button.DOWN);
-                    keymap_generic[Button.DOWN] = false;
+                if (keymap_generic[Movie.DOWN] && thumbstick_keydown_v) {
+                    movie.keyUp(Movie.DOWN);
+                    keymap_generic[Movie.DOWN] = false;
                     thumbstick_keydown_v = false;
                 }
-                if (keymap_generic[Button.UP] && thumbstick_keydown_v) {
-                    movie.keyUp(Button.UP);
-                    keymap_generic[Button.UP] = false;
+                if (keymap_generic[Movie.UP] && thumbstick_keydown_v) {
+                    movie.keyUp(Movie.UP);
+                    keymap_generic[Movie.UP] = false;
                     thumbstick_keydown_v = false;
                 }
             }
