@@ -37,6 +37,26 @@ namespace com.alremex.jbj {
 		private MEATVector tn = new MEATVector();
 
 		static JBJGame() {
+			// Eight shades from the background colour up to the light glitch tint of entry 7.
+			palette = new com.alremex.meat.ColorRamp(new MEATColor(38, 39, 28), new MEATColor(226, 232, 170), 8);
+			color_dark = palette[1];
+			color_mid_dark = palette[3];
+			color_mid = palette[4];
+			color_mid_light = palette[6];
+			color_light = palette[7];
+
+			SFX_VOLUME_GENERIC = 1.0f;
+			SFX_VOLUME_THRUST = 0.4f;
+			SFX_VOLUME_ATTACKWAVE = 0.8f;
+			SFX_VOLUME_EXPLOSION_BOARD = 0.8f;
+			SFX_VOLUME_PISTOL = 0.6f;
+			SFX_VOLUME_MUTATION = 0.8f;
+			SFX_VOLUME_START_MUTATION = 0.8f;
+			SFX_VOLUME_TERRAIN_COLLISION = 0.6f;
+			SFX_VOLUME_EXPLOSION = 0.7f;
+			SFX_VOLUME_PLAYER_DAMAGE = 0.8f;
+			SFX_VOLUME_ENEMY_DAMAGE = 0.6f;
+
 			Graphics g = MEAT.Platform.Graphics;
 			g.BeginRendering();
 			for (int i = 0; i < 5000; i++) {
