@@ -24,7 +24,7 @@ namespace com.alremex.meat
 
         private int[] padding;
 
-        public DrawableGraphicalText(GraphicalFont font, ParagraphFormat format, string text, int[] padding)
+        public DrawableGraphicalText(GraphicalFont font, ParagraphFormat format, string text, int[] padding = null)
         {
             this.text = text;
             this.format = format;
