@@ -1,4 +1,6 @@
 using System;
+using com.alremex.util;
+using com.alremex.meat.util;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;

@@ -1,4 +1,6 @@
 using System;
+using com.alremex.util;
+using com.alremex.meat.util;
 
 namespace com.alremex.meat
 {

@@ -1,4 +1,5 @@
 using System;
+using com.alremex.meat.util;
 using com.alremex.meat.input;
 
 namespace com.alremex.meat.motion
