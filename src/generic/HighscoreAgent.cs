@@ -27,6 +27,12 @@ namespace com.alremex.generic
         private const short ID_MENU_ICON = 6028;
         private const short ID_SCORE = 6029;
 
+        /// <summary>
+        /// Indexes of x and y in loc.
+        /// </summary>
+        private const int X = 0;
+        private const int Y = 1;
+
         private bool held_left;
         private bool held_right;
         private bool held_up;
@@ -623,7 +629,7 @@ namespace com.alremex.generic
                 }
                 else
                 {
-                    dt_score.draw(g, image_score.Width / 2 - (dt_score.Bounds)[DrawableRect.WIDTH] / 2, 0);
+                    dt_score.draw(g, image_score.Width / 2 - dt_score.Bounds.Width / 2, 0);
                 }
                 g.EndRendering();
                 Sprite score_sprite = new Sprite(

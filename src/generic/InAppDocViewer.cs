@@ -2,7 +2,6 @@
 using System;
 
 using com.alremex.meat;
-using com.alremex.meat.Midp2;
 using com.alremex.meat.gameutil;
 
 using SR = System.Resources;

@@ -133,6 +133,14 @@ namespace com.alremex.generic
 		public static int GameWidth { get; protected set; }
 		public static int GameHeight { get; protected set; }
 		public static int HudSize { get; protected set; }
+
+		/// <summary>
+		/// Graphical font file for HUD items. When empty, HUDItem uses GraphicalFontDefault.
+		/// </summary>
+		public static string HudFontTilesetPath
+		{
+			get { return Constants.HUD_Font_File; }
+		}
 		
 		/// <summary>
 		/// Size of the default game grid size in pixels.

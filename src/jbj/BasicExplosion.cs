@@ -1,6 +1,5 @@
 namespace com.alremex.jbj
 {
-	using Color = com.alremex.meat.Color;
 	using Sprite = com.alremex.meat.Sprite;
 	using Tween = com.alremex.meat.Tween;
 

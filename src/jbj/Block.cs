@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using com.alremex.meat;
-using com.alremex.meat.shaders2d;
 
 namespace com.alremex.jbj {
 	public class Block : Scene, IComparable, ICarryable {

@@ -1,16 +1,13 @@
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using System.Windows.Forms;
 using com.alremex.meat;
 using com.alremex.meat.particles;
 using com.alremex.meat.platform.xna;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 
 namespace com.alremex.jbj
 {

@@ -1,7 +1,6 @@
 using System;
 using com.alremex.meat;
 using com.alremex.always;
-using Timer = com.alremex.meat.Timer;
 
 namespace com.alremex.jbj
 {

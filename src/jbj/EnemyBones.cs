@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using com.alremex.meat;
-using com.alremex.meat.collision;
 using com.alremex.meat.motion;
 
 namespace com.alremex.jbj {

@@ -649,6 +649,7 @@ namespace com.alremex.jbj
             actor_land_short.CollisionBounds = JBJGame.Game.actor_enemy_mutant_land_short.CollisionBounds;
             actor_land_shorter.CollisionBounds = JBJGame.Game.actor_enemy_mutant_land_shorter.CollisionBounds;
 
+            Actor[] al = actor_surf_once, aj = actor_surf_return, ak = actor_surf_hold;
             for (int i = 0; i < 3; i++)
             {
                 al[i].CollisionBounds = actor_surf[0].CollisionBounds;

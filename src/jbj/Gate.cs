@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using com.alremex.meat;
 using com.alremex.meat.platform.xna;
 using com.alremex.meat.particles;
+using com.galvetia.genericarcade;
 
 namespace com.alremex.jbj
 {

@@ -1,7 +1,6 @@
 namespace com.alremex.jbj
 {
 	using Actor = com.alremex.meat.Actor;
-	using Color = com.alremex.meat.Color;
 	using Sprite = com.alremex.meat.Sprite;
 	using Tween = com.alremex.meat.Tween;
 

@@ -3,7 +3,6 @@ using System;
 namespace com.alremex.jbj
 {
 	using Actor = com.alremex.meat.Actor;
-	using Color = com.alremex.meat.Color;
 	using Directions = com.alremex.meat.Directions;
 	using Scene = com.alremex.meat.Scene;
 	using Sprite = com.alremex.meat.Sprite;

@@ -1,6 +1,7 @@
 using System;
 using com.alremex.meat;
 using com.alremex.meat.motion;
+using com.alremex.meat.particles;
 using com.alremex.always;
 
 namespace com.alremex.jbj

@@ -249,7 +249,7 @@ namespace com.alremex.jbj
             effect.Parameters["brightness"].SetValue(brightness);
             effect.Parameters["noise"].SetValue(randomness);
             effect.Parameters["target"].SetValue(target);
-            float[] rgb = Tint;
+            MEATColor rgb = Tint;
             effect.Parameters["tint_red"].SetValue(1.0f);
             effect.Parameters["tint_green"].SetValue(1.0f);
             effect.Parameters["tint_blue"].SetValue(1.0f);

@@ -66,13 +66,13 @@ namespace com.alremex.jbj
             Image i;
             
             i = Movie.CreateImage("18px/levelcomplete.png", false);
-            actor_level_complete = new Actor (i, 0, 0, 192, 16);
+            actor_level_complete = new Actor (i, 0, 0, 192, 16, 1);
             actor_level_complete.Scale = JBJGame.SRC_GRAPHICS_SCALE;
 
-            actor_level_bonus = new Actor(i, 0, 16, 63, 16);
+            actor_level_bonus = new Actor(i, 0, 16, 63, 16, 1);
             actor_level_bonus.Scale = JBJGame.SRC_GRAPHICS_SCALE;
 
-            actor_equals = new Actor(i, 51, 16, 12, 16);
+            actor_equals = new Actor(i, 51, 16, 12, 16, 1);
             actor_equals.Scale = JBJGame.SRC_GRAPHICS_SCALE;
             // This actor is a strip of 10 digit frames, each 10 px wide, starting at x=63.
             actor_digits = new Actor(i, 63, 16, 10, 16, 10);

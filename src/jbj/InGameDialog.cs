@@ -1,9 +1,7 @@
 using com.alremex.meat;
 using com.alremex.meat.gameutil;
 using com.alremex.generic;
-using com.alremex.meat.platform.generic;
 
-using System.Windows.Forms;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

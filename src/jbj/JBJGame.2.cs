@@ -452,7 +452,7 @@ namespace com.alremex.jbj {
 		}
 
 		private void NewGameImpl() {
-			JBJGame.InitActors ();
+			InitActors ();
 			InitSprites();
 			
 			NewGame();

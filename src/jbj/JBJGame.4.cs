@@ -11,7 +11,7 @@ public partial class JBJGame : ArcadeGame
     {
         public void InitParticleActors()
         {
-            Image particles_image = Movie.CreateImage("18px/particles.png", smoothed: false);
+            Image particles_image = Movie.CreateImage("18px/particles.png", use_device_resource_path: false);
 
             // hollow box particles
             actor_particles_static_hollowbox_3 = InitParticleActor(particles_image, N_PICKUPS, 48, 3, 1);
@@ -23,7 +23,7 @@ public partial class JBJGame : ArcadeGame
             // This groups frame 0 of each hollow-box size into one non-steady actor, one drawable
             // per size, in the order added. Code picking a size by drawable index depends on this
             // order.
-            actor_particles_static_hollowbox_all = new Actor(steady: false);
+            actor_particles_static_hollowbox_all = new Actor(autoDrawable: false);
             actor_particles_static_hollowbox_all.addDrawable(actor_particles_static_hollowbox_3.getFrame(0));
             actor_particles_static_hollowbox_all.addDrawable(actor_particles_static_hollowbox_4.getFrame(0));
             actor_particles_static_hollowbox_all.addDrawable(actor_particles_static_hollowbox_5.getFrame(0));
@@ -40,7 +40,7 @@ public partial class JBJGame : ArcadeGame
             actor_particles_static_circular_4 = InitParticleActor(particles_image, PRIORITY_OUT_OF_AMMO, 38, 6, 1);
             // This grouping follows the same pattern as the hollow boxes. The order runs from
             // largest (18) to smallest.
-            actor_particles_static_circular_all = new Actor(steady: false);
+            actor_particles_static_circular_all = new Actor(autoDrawable: false);
             actor_particles_static_circular_all.addDrawable(actor_particles_static_circular_18.getFrame(0));
             actor_particles_static_circular_all.addDrawable(actor_particles_static_circular_12.getFrame(0));
             actor_particles_static_circular_all.addDrawable(actor_particles_static_circular_8.getFrame(0));
@@ -57,7 +57,7 @@ public partial class JBJGame : ArcadeGame
             // All five square sizes start at the same sheet position (29, 42). They differ only in
             // how large a cell is cut, so the smaller squares are top-left crops of the same
             // region.
-            actor_particles_static_square_all = new Actor(steady: false);
+            actor_particles_static_square_all = new Actor(autoDrawable: false);
             actor_particles_static_square_all.addDrawable(actor_particles_static_square_6.getFrame(0));
             actor_particles_static_square_all.addDrawable(actor_particles_static_square_4.getFrame(0));
             actor_particles_static_square_all.addDrawable(actor_particles_static_square_3.getFrame(0));
@@ -77,7 +77,7 @@ public partial class JBJGame : ArcadeGame
             actor_particles_static_ring_18 = InitParticleActor(particles_image, 38 + 25 + 4, 18 * 3 + 17 + 5, 18, 1);
             actor_particles_static_ring_16 = InitParticleActor(particles_image, 38, 18 * 3 + 17 + 9, 16, 1);
             // The order here runs by size (3 to 18), not by the order the actors were built above.
-            actor_particles_static_ring_all = new Actor(steady: false);
+            actor_particles_static_ring_all = new Actor(autoDrawable: false);
             actor_particles_static_ring_all.addDrawable(actor_particles_static_ring_3.getFrame(0));
             actor_particles_static_ring_all.addDrawable(actor_particles_static_ring_4.getFrame(0));
             actor_particles_static_ring_all.addDrawable(actor_particles_static_ring_5.getFrame(0));
@@ -137,7 +137,7 @@ public partial class JBJGame : ArcadeGame
         public void InitProjectileActors()
         {
             MEATRectangle mr;
-            Image image = Movie.CreateImage("18px/projectiles.png", smoothed: false);
+            Image image = Movie.CreateImage("18px/projectiles.png", use_device_resource_path: false);
         
             // Pistol bullet (right)
             actor_pistol_bullet = new Actor[4];
@@ -176,7 +176,7 @@ public partial class JBJGame : ArcadeGame
         }
 
         public void InitEnemyActors() {
-            Image image = Movie.CreateImage("18px/enemies.png", smoothed: false);
+            Image image = Movie.CreateImage("18px/enemies.png", use_device_resource_path: false);
             MEATRectangle mr;
         
             int altx = 0;

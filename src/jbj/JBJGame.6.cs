@@ -42,12 +42,12 @@ namespace com.alremex.jbj
 			t2.MaxIterations = 2;
 			t1.NextTween = t2;
 			// Sampling
-			tween_sampler = new Tween ( GameWidth/2, GRID_SIZE*2, 16, Tween.SmoothEaseInOut);
+			tween_sampler = new Tween ( MenuMovie.GameWidth/2, GRID_SIZE*2, 16, Tween.SmoothEaseInOut);
 			tween_sampler.MaxIterations = 1;
-			t1 = new Tween ( GRID_SIZE, GameWidth/2, 8, Tween.Linear );
+			t1 = new Tween ( GRID_SIZE, MenuMovie.GameWidth/2, 8, Tween.Linear );
 			t1.MaxIterations = 1;
 			tween_sampler.NextTween = t1;
-			t2 = new Tween ( GameWidth/2, GRID_SIZE, 22, Tween.SmoothEaseInOut );
+			t2 = new Tween ( MenuMovie.GameWidth/2, GRID_SIZE, 22, Tween.SmoothEaseInOut );
 			t2.MaxIterations = 2;
 			t1.NextTween = t2;
 			t1 = new Tween ( GRID_SIZE, GRID_SIZE/6f, 48, Tween.SmoothEaseIn );
@@ -124,10 +124,10 @@ namespace com.alremex.jbj
 			Tween t3 = new Tween ( GRID_SIZE*2, GRID_SIZE, N_PICKUPS, Tween.SmoothEaseInOut );
 			t3.MaxIterations = 2;
 			t2.NextTween = t3;
-			Tween t4 = new Tween ( GRID_SIZE*2, GameWidth/18f, N_PICKUPS, Tween.SmoothEaseInOut );
+			Tween t4 = new Tween ( GRID_SIZE*2, MenuMovie.GameWidth/18f, N_PICKUPS, Tween.SmoothEaseInOut );
 			t4.MaxIterations = 1;
 			t3.NextTween = t4;
-			Tween t5 = new Tween ( GameWidth/18f, GameWidth, 22, Tween.SmoothEaseInOut );
+			Tween t5 = new Tween ( MenuMovie.GameWidth/18f, MenuMovie.GameWidth, 22, Tween.SmoothEaseInOut );
 			t5.MaxIterations = 1;
 			t4.NextTween = t5;
 			// Alpha
@@ -218,7 +218,7 @@ namespace com.alremex.jbj
 			{
 				graphics_backbuffer.BeginRendering ();
 				graphics_backbuffer.SetColor ( Game.BgColor );
-				graphics_backbuffer.FillRect ( 0, 0, GameWidth, GameHeight );
+				graphics_backbuffer.FillRect ( 0, 0, MenuMovie.GameWidth, MenuMovie.GameHeight );
 				bool ret = base.drawToScreen ( h, v, graphics_backbuffer );
 				graphics_backbuffer.EndRendering ();
 				g_screen.DrawImage ( image_backbuffer, 0f, 0f, GameTIR.ORIGIN_LEFTTOP );
@@ -243,7 +243,7 @@ namespace com.alremex.jbj
 			
 			graphics_backbuffer.BeginRendering ();
 			graphics_backbuffer.SetColor ( Game.BgColor );
-			graphics_backbuffer.FillRect ( 0, 0, GameWidth, GameHeight );
+			graphics_backbuffer.FillRect ( 0, 0, MenuMovie.GameWidth, MenuMovie.GameHeight );
 			
 			// Setting "target" to zero before base drawing resets the shader state left over from
 			// the previous frame's effect.
@@ -273,7 +273,7 @@ namespace com.alremex.jbj
 			// The sampler sequence in EnterLevel ends on GameWidth. Once that value comes out, the
 			// effect is skipped and the frame is drawn normally. The check is exact float
 			// equality, so it only fires when the tween returns exactly GameWidth.
-			if ( sample_size == GameWidth )
+			if ( sample_size == MenuMovie.GameWidth )
 			{
 				return base.drawToScreen ( h, v, g );
 			}
@@ -705,7 +705,7 @@ namespace com.alremex.jbj
 				dx -= World.CameraX;
 				// A pickup whose screen x lies inside the view needs no edge arrow. Only
 				// off-screen pickups get a left or right detector.
-				if ( dx >= 0 && dx <= GameWidth )
+				if ( dx >= 0 && dx <= MenuMovie.GameWidth )
 				{
 					detector_closest_health.Hide ();
 				}
@@ -734,7 +734,7 @@ namespace com.alremex.jbj
 			{
 				float dx = World.ToOnscreenLocation ( ClosestAmmo.loc[0] );
 				dx -= World.CameraX;
-				if ( dx >= 0 && dx <= GameWidth )
+				if ( dx >= 0 && dx <= MenuMovie.GameWidth )
 				{
 					detector_closest_ammo.Hide ();
 				}
@@ -760,7 +760,7 @@ namespace com.alremex.jbj
 			{
 				float dx = World.ToOnscreenLocation ( ClosestRocket.loc[0] );
 				dx -= World.CameraX;
-				if ( dx >= 0 && dx <= GameWidth )
+				if ( dx >= 0 && dx <= MenuMovie.GameWidth )
 				{
 					detector_closest_rocket.Hide ();
 				}
@@ -786,7 +786,7 @@ namespace com.alremex.jbj
 			{
 				float dx = World.ToOnscreenLocation ( ClosestJetsuit.loc[0] );
 				dx -= World.CameraX;
-				if ( dx >= 0 && dx <= GameWidth )
+				if ( dx >= 0 && dx <= MenuMovie.GameWidth )
 				{
 					detector_closest_jetsuit.Hide ();
 				}
@@ -812,7 +812,7 @@ namespace com.alremex.jbj
 			{
 				float dx = World.ToOnscreenLocation ( ClosestExtralife.loc[0] );
 				dx -= World.CameraX;
-				if ( dx >= 0 && dx <= GameWidth )
+				if ( dx >= 0 && dx <= MenuMovie.GameWidth )
 				{
 					detector_closest_extralife.Hide ();
 				}
@@ -843,7 +843,7 @@ namespace com.alremex.jbj
 			// Visible detectors on each side are stacked h apart starting from mid-height. The
 			// stack is then moved up by half its span so that it is centred. For example, three
 			// detectors at h = 24 land at -24, 0 and +24 around the middle.
-			float fy = GameHeight/2;
+			float fy = MenuMovie.GameHeight/2;
 			float h = SRC_GRAPHICS_SCALE*12;
 			bool b_ammo = false;
 			bool b_health = false;
@@ -899,7 +899,7 @@ namespace com.alremex.jbj
 			if ( b_extralife ) detector_closest_extralife.loc[1] -= offset;
 			
 			// The right side is laid out independently, with its own count and starting point.
-			fy = GameHeight/2;
+			fy = MenuMovie.GameHeight/2;
 			b_ammo = false;
 			b_health = false;
 			b_rocket = false;

@@ -1,8 +1,6 @@
 #region Using Statements
 using com.alremex.meat;
 using com.alremex.meat.motion;
-using com.alremex.jbj.reloaded;
-using com.alremex.encounters;
 using com.galvetia.genericarcade;
 #endregion
 

@@ -15,13 +15,11 @@ using System.IO;
 
 
 using Microsoft.Xna.Framework.Graphics;
-using MEATLevelEditor;
+using com.alremex.meat.platform.xna;
 
-using com.alremex.meat.core.dialogue;
 
 
 using Newtonsoft.Json;
-using com.alremex.iap;
 using System.Net.Http;
 
 namespace com.alremex.jbj {
@@ -644,6 +642,61 @@ namespace com.alremex.jbj {
 		public const byte EVENT_NEW_LEVEL = 4;
 		public const byte EVENT_LEVEL_COMPLETE_HUD = 5;
 		public const byte EVENT_FADE_OUT = 6;
+
+		/// <summary>
+		/// Further names for the states above. STATE_NONE is the state in which no game runs,
+		/// the one the base class sets before it starts one. STATE_GAME_START1 waits after a lost
+		/// life for the key that starts the next-life scroll. STATE_LOST_LIFE_SCROLL is the pause
+		/// between the closing of the level-complete or upgrades screen and the next level; it
+		/// is drawn through the level transform effect, as those screens are.
+		/// </summary>
+		public const int STATE_NONE = 0;
+		public const int STATE_PLAY_GAMEPLAY = STATE_PLAYING;
+		public const int STATE_IN_GAME = STATE_PLAYING;
+		public const int STATE_GAME_START1 = STATE_LOST_LIFE;
+		public const int STATE_CHOOSE_ARCADE_MODE = STATE_LEVEL_COMPLETE_HUD;
+		public const int STATE_UPGRADES = STATE_UPGRADE_EQUPMENT;
+		public const int STATE_CHOOSE_ALIENQUEST_DIFFICULTY = STATE_UPGRADE_EQUPMENT;
+		public const int STATE_LOST_LIFE_SCROLL = STATE_UI_PAUSE;
+
+		/// <summary>
+		/// Game actions in play, as Movie.getGameAction returns them. Left and right both set
+		/// full horizontal speed; the direction comes from the held key in UpdateInput.
+		/// </summary>
+		public const int JBJ_ACTION_MOVE_RIGHT = Movie.LEFT;
+		public const int ACTION_MOVE_RIGHT = Movie.RIGHT;
+		public const int ACTION_MOVE_UP = BUTTON_THRUST;
+		public const int JBJ_ACTION_MOVE_ACROSS = BUTTON_THRUST_ALT;
+		public const int JBJ_ACTION_FIRE = BUTTON_FIRE;
+		public const int JBJ_ACTION_JETBOARD_JUMP = BUTTON_JUMP;
+
+		/// <summary>
+		/// Pickup ids by what they give. PICKUP_JETSUIT_1 is the weapon crate.
+		/// </summary>
+		public const short PICKUP_ROCKET_1 = ID_MINIROCKET;
+		public const short PICKUP_ROCKET_5 = ID_BUBBLE_ROCKETS;
+		public const short PICKUP_AMMO_SMALL = ID_MINIAMMO;
+		public const short PICKUP_AMMO_LARGE = ID_BUBBLE_AMMO;
+		public const short PICKUP_HEALTH_SMALL = ID_MINIHEALTH;
+		public const short PICKUP_HEALTH_LARGE = ID_BUBBLE_HEALTH;
+		public const short PICKUP_JETSUIT_1 = ID_WEAPONCRATE;
+		public const short PICKUP_EXTRALIFE = ID_BUBBLE_EXTRA_LIFE;
+		public const short PICKUP_BLOODSTAIN = ID_BLOODSTAIN;
+
+		/// <summary>
+		/// Ids of the sprites whose death spriteDied acts on: the controls card, the
+		/// level-complete dialog and the upgrades screen.
+		/// </summary>
+		public const short ITEMSELECT = ID_CONTROLLERS;
+		public const short ENEMY_SCAV_DEAD = ID_HUD_LEVEL_COMPLETE;
+		public const short ENEMY_ROCKET_DEAD = ID_UPGRADE_EQUIPMENT;
+
+		public const int PROP_BLOODSTAIN_CASH = PROPERTY_CASH_LOST;
+
+		/// <summary>
+		/// The sprite timer that fades a floating sprite out and removes it (timerEvent).
+		/// </summary>
+		public const byte EVENT_TIMER = EVENT_FADE_OUT;
 
 		private Upgrades upgrades;
 

@@ -15,6 +15,13 @@ namespace com.alremex.jbj
 	/// </summary>
 	public class JetBoard : Board
 	{
+		/// <summary>
+		/// Indexes into loc: LEFT and HORIZONTAL are x, VERTICAL is y.
+		/// </summary>
+		private const int LEFT = 0;
+		private const int HORIZONTAL = 0;
+		private const int VERTICAL = 1;
+
 		public JetBoard()
 		{
 			this.cbounds_small = this.CollisionBoundary;

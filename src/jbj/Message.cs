@@ -15,6 +15,10 @@ namespace com.alremex.jbj
 	/// </summary>
 	public class Message : Sprite 
 	{
+		/// <summary>
+		/// Index of x in loc.
+		/// </summary>
+		private const int HORIZONTAL = 0;
 
 		public static Image image_message;
 		

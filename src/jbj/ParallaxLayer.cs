@@ -10,6 +10,12 @@ namespace com.alremex.jbj
     /// </summary>
     public class ParallaxLayer : Scene, SpriteObserver
     {
+        /// <summary>
+        /// Indexes of x and y in loc.
+        /// </summary>
+        private const int HORIZONTAL = 0;
+        private const int VERTICAL = 1;
+
         private Actor[] actors;
         private float speed_proportional;
         private int spacing;

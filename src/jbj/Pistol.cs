@@ -1,5 +1,4 @@
 using com.alremex.meat;
-using com.alremex.meat.constraints;
 using com.alremex.meat.particles;
 
 using System;

@@ -9,6 +9,21 @@ namespace com.alremex.jbj
 {
 	public class Player : Surfer, IEntity
 	{		
+		/// <summary>
+		/// Further names for Character's states: riding the board, and the jump attack in
+		/// which the board strikes.
+		/// </summary>
+		public const int STATE_ALIVE = STATE_RIDING_BOARD;
+		public const int STATE_ACTIVE = STATE_RIDING_BOARD;
+		public const int STATE_STRIKING = STATE_JUMPING;
+		public const int STATE_JMP_VERTICAL = STATE_JUMPING;
+
+		/// <summary>
+		/// Indexes of x and y in loc.
+		/// </summary>
+		private const int SX = 0;
+		private const int SY = 1;
+
 		internal Sprite sprite_tweetybirds = null;
 		private bool dusted = false;
 		private float jump_v = 0.0f;

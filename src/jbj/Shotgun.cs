@@ -191,7 +191,7 @@ namespace com.alremex.jbj
 
 			barrel_y = Board.loc [1] + Board.Attachment.loc [1];
 
-			if (Board.Affiliation == Affiliations.Player)
+			if (Board.Affiliation == Affiliation.Good)
 				CheckCollisionsWithEnemies (barrel_x, barrel_y);
 			else
 				CheckCollisionsWith (JBJGame.Game.player, barrel_x, barrel_y);

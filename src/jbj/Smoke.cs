@@ -81,7 +81,7 @@ namespace com.alremex.jbj
             tween_alpha = new Tween(1.0f / n_particles, 0, duration, Tween.SineEaseOut);
             tween_pixel_size = new Tween(JBJGame.SRC_GRAPHICS_SCALE * 96, 3, duration, Tween.SineEaseOut);
 
-            setTimedEvent(duration);
+            setTimedEvent(duration, 0);
 
             // The particle count is n_particles plus its repeated halvings: with 6 that is 6 + 3 +
             // 1 = 10.
@@ -137,7 +137,7 @@ namespace com.alremex.jbj
                 buoyancy *= .75f;
             }
 
-            setTimedEvent(duration);
+            setTimedEvent(duration, 0);
         }
 
         private void ResetParticles(int index, int n, float velocity, float diffusion, float buoyancy)

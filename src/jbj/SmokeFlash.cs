@@ -22,7 +22,7 @@ namespace com.alremex.jbj
             tween_thickness = Tween.FromPool(.075f, 0, 10, Tween.SmoothEaseOut);
             tween_centre = Tween.FromPool(.30f, .10f, 10, Tween.SmoothEaseOut);
 
-            setTimedEvent(10);
+            setTimedEvent(10, 0);
             ScaleY = JBJGame.SRC_GRAPHICS_SCALE * 32;
             ScaleX = JBJGame.SRC_GRAPHICS_SCALE * 32;
         }

@@ -1,5 +1,4 @@
 using com.alremex.meat;
-using com.alremex.meat.shaders2d;
 
 namespace com.alremex.jbj {
 	public class TerrainElement : Block {

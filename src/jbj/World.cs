@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using com.alremex.generic;
 using com.alremex.meat;
-using com.alremex.mp3;
 using com.galvetia.genericarcade;
 using Graphics = com.alremex.meat.Graphics;
-using MeatMath = com.alremex.meat.Math;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 

@@ -4,7 +4,6 @@ using com.alremex.generic;
 using com.alremex.meat;
 using com.alremex.meat.gameutil;
 using com.alremex.meat.motion;
-using com.alremex.meat.sound;
 namespace com.galvetia.genericarcade	
 {
 	public abstract class ArcadeGame:GenericGame, SpriteObserver
@@ -1620,7 +1619,7 @@ namespace com.galvetia.genericarcade
 				MEAT.Platform.MediaInterface.Pause();
 				if (scene_border != null)
 				{
-					this.scene_border.redraw_mode = ALWAYS;
+					scene_border.redraw_mode = ALWAYS;
 				}
 				if (scene_hud != null)
 				{
