@@ -103,6 +103,39 @@ namespace JetboardJoust.Tests
             Release(k);
             Frames(1 + settle);
         }
+
+        // Engine tests: a level to run the engine in, and the way back to the menu.
+
+        /// <summary>
+        /// From the main menu: "start game", a key on the controls card, then runs until play.
+        /// </summary>
+        public static void StartLevel()
+        {
+            for (int i = 0; i < 8 && Movie.Menu.CurrentSelection.ID != MenuMovie.OPTION_START_GAME; i++)
+                Press(Keys.Down);
+            Press(Keys.Enter);
+            RunUntil(() => JBJGame.Game != null && JBJGame.Game.State == JBJGame.STATE_CONTROLLERS, 300);
+            Frames(60);
+            Press(Keys.Enter);
+            RunUntil(() => JBJGame.Game.State == JBJGame.STATE_PLAYING, 900);
+        }
+
+        /// <summary>
+        /// Pause, "exit game", yes: back at the main menu, ready for keys.
+        /// </summary>
+        public static void QuitToMenu()
+        {
+            Press(Keys.Escape, 90);
+            Press(Keys.Up);
+            Assert.Equal(MenuMovie.OPTION_QUIT, Movie.Menu.CurrentSelection.ID);
+            // Movie.Dialog still holds the last dialog shown, so wait for a new one.
+            Dialog last = Movie.Dialog;
+            Press(Keys.Enter);
+            RunUntil(() => Movie.Dialog != null && Movie.Dialog != last, 300);
+            Press(Keys.Enter);
+            RunUntil(() => Movie.State == MenuMovie.STATE_MAIN_MENU && Movie.Menu != null, 600);
+            Frames(90);
+        }
     }
 
     /// <summary>

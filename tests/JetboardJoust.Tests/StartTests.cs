@@ -24,8 +24,10 @@ namespace JetboardJoust.Tests
             // The list wraps: up from "start game" is "exit game".
             GameHost.Press(Keys.Up);
             Assert.Equal(MenuMovie.OPTION_QUIT, GameHost.Movie.Menu.CurrentSelection.ID);
+            // Movie.Dialog still holds the last dialog shown (e.g. by an in-game quit), so wait for a new one.
+            Dialog last = GameHost.Movie.Dialog;
             GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => GameHost.Movie.Dialog != null, 300);
+            GameHost.RunUntil(() => GameHost.Movie.Dialog != null && GameHost.Movie.Dialog != last, 300);
 
             GameHost.Game.Exiting += (sender, args) => throw new GameExited();
             Assert.Throws<GameExited>(() =>

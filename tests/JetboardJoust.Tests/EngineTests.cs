@@ -1,0 +1,101 @@
+using System.Reflection;
+using Xunit;
+using com.alremex.generic;
+using com.alremex.jbj;
+using com.alremex.meat;
+using com.alremex.meat.particles;
+
+namespace JetboardJoust.Tests
+{
+    /// <summary>
+    /// The engine rules the game's jobs rest on, run inside a level of the shared game.
+    /// </summary>
+    [Collection("Game")]
+    public class EngineTests
+    {
+        [Fact]
+        public void ASpriteAndActorLeavingTheWorldAreHandedOutAgain()
+        {
+            GameHost.Start();
+            GameHost.StartLevel();
+            Actor back = JBJGame.Game.actor_board_blast_back;
+            Actor front = JBJGame.Game.actor_board_blast_front;
+
+            // As Explosion.AddPulse: a pooled sprite with a pooled actor, added to the world. The
+            // blast plays once, and the world drops the sprite, which gives both back.
+            Actor actor = Actor.FromPool(back);
+            Sprite sprite = Sprite.FromPool(actor);
+            JBJGame.World.addSprite(sprite);
+            GameHost.RunUntil(() => sprite.PoolIsFree, 120);
+            Assert.True(actor.PoolIsFree);
+
+            Actor actor2 = Actor.FromPool(front);
+            Sprite sprite2 = Sprite.FromPool(actor2);
+            Assert.Same(actor, actor2);
+            Assert.Same(sprite, sprite2);
+            Assert.Same(front.getDrawable(0), actor2.getDrawable(0));
+
+            GameHost.QuitToMenu();
+        }
+
+        [Fact]
+        public void AParticleFadesOverItsLifeAndLeavesAfterItsFrames()
+        {
+            GameHost.Start();
+            GameHost.StartLevel();
+            Player player = JBJGame.Game.player;
+
+            // BasicExplosion's ash: opacity 0.75 tweened by -0.5 over its life.
+            Explosions.particles_front.AddParticles(Explosions.emitter_explosion_ash, player.loc[0], player.loc[1], 1);
+            Particle ash = FrontParticles();
+            float opacity = ash.Opacity;
+            for (int i = 1; i < ash.DurationFrames; i++)
+            {
+                GameHost.Frames(1);
+                Assert.Same(ash, FrontParticles());
+                Assert.True(ash.Opacity < opacity);
+                opacity = ash.Opacity;
+            }
+            Assert.True(opacity < 0.5f);
+            GameHost.Frames(1);
+            Assert.Null(FrontParticles());
+
+            GameHost.QuitToMenu();
+        }
+
+        [Fact]
+        public void TheCameraEasesBackOntoTheRestingPlayerAndStops()
+        {
+            GameHost.Start();
+            GameHost.StartLevel();
+            Camera camera = JBJGame.Game.Camera;
+            float x = (int)JBJGame.Game.player.loc[0];
+            Assert.Equal(x, camera.X);
+
+            // A recoil pushes the camera off, as project.cs does; the lerp brings it back each
+            // frame, never past the player, and lands on it.
+            camera.X = x + MenuMovie.GameWidth / 4;
+            float last = camera.X;
+            for (int i = 0; i < 90; i++)
+            {
+                GameHost.Frames(1);
+                Assert.InRange(camera.X, x, last);
+                Assert.True(camera.X < last || camera.X == x);
+                last = camera.X;
+            }
+            Assert.Equal(x, camera.X);
+
+            GameHost.QuitToMenu();
+        }
+
+        /// <summary>
+        /// The first live particle of the front system's own emitter (no public view of it).
+        /// </summary>
+        static Particle FrontParticles()
+        {
+            BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+            object emitter = typeof(ParticleSystem).GetField("emitter_main", f).GetValue(Explosions.particles_front);
+            return (Particle)typeof(ParticleEmitter).GetField("particles_active", f).GetValue(emitter);
+        }
+    }
+}
