@@ -294,7 +294,9 @@ namespace com.alremex.generic
                     ReturnToMainMenu();
                     break;
                 case STATE_REGISTER:
-                    switch (k)
+                    // Done and cancel go by game action, as in Dialog, so keyboard X and A reach
+                    // them as well as Enter and the gamepad.
+                    switch (movie.getGameAction(k))
                     {
                         case 17:
                         case 35:

@@ -819,7 +819,8 @@ namespace com.alremex.generic
 
 		/// <summary>
 		/// Called only through ChangeState. last_score is reset to 0 afterwards in both branches. A
-		/// non-highscore still pushes the user's best score to the gaming platform.
+		/// non-highscore still pushes the user's best score to the gaming platform, then shows the
+		/// local table, from which a key returns to the main menu.
 		/// </summary>
 		public virtual void InitStateRegisterHighscore()
 		{
@@ -833,6 +834,7 @@ namespace com.alremex.generic
 			else
 			{
 				SubmitHighestScoreToGamingPlatform();
+				InitStateDisplayHighscores(false);
 			}
 			
 			last_score = 0;
@@ -1261,6 +1263,10 @@ namespace com.alremex.generic
 		
 		public virtual void AddMainMenu()
 		{
+			// A game may have forced the music on at the effects volume; the menu shows, plays and
+			// saves the player's own settings.
+			MEAT.Platform.MediaInterface.MusicOn = MusicOn;
+			MEAT.Platform.MediaInterface.MusicVolume = MusicVolume;
 			// Believe we need this to listen to the d-pad:
 			MEAT.Platform.GenerateKeyEventsFromThumbstick(Directions.Left, Directions.All, true);
 			MEAT.Platform.GenerateKeyEventsFromThumbstick(Directions.Right, Directions.All, false);

@@ -965,8 +965,16 @@ namespace com.alremex.jbj
 			return true;
 		}
 
+		/// <summary>
+		/// Runs when the music is switched on and before a new score is entered: the menu's song
+		/// plays as the player's settings say (a game may have forced them), also when it was
+		/// asked for while the music was off and so there is nothing to restart.
+		/// </summary>
 		public override void SoundOn ()
 		{
+			MEAT.Platform.MediaInterface.MusicOn = MusicOn;
+			MEAT.Platform.MediaInterface.MusicVolume = MusicVolume;
+			MEAT.Platform.MediaInterface.Play(JBJGame.SONG_AMBIENCE, 0);
 		}
 
 		/* @Override */
