@@ -24,8 +24,10 @@ namespace JetboardJoust.Tests
             // The list wraps: up from "start game" is "exit game".
             GameHost.Press(Keys.Up);
             Assert.Equal(MenuMovie.OPTION_QUIT, GameHost.Movie.Menu.CurrentSelection.ID);
+            // Another test may have left an earlier dialog behind: wait for a new one.
+            var before = GameHost.Movie.Dialog;
             GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => GameHost.Movie.Dialog != null, 300);
+            GameHost.RunUntil(() => GameHost.Movie.Dialog != before, 300);
 
             GameHost.Game.Exiting += (sender, args) => throw new GameExited();
             Assert.Throws<GameExited>(() =>
