@@ -39,9 +39,9 @@ namespace com.alremex.jbj {
 		public const int CONTROL_3BUTTON = 1;
 		/// <summary>
 		/// This is static and mutable, so a change applies to every game instance. It starts in
-		/// two-button mode.
+		/// three-button mode, the only one in which held keys and the stick fly the board.
 		/// </summary>
-		public static int CONTROL_MODE = CONTROL_2BUTTON;
+		public static int CONTROL_MODE = CONTROL_3BUTTON;
 
 		public const int BUTTON_FIRE = 9;
 		public const int BUTTON_THRUST = 1;

@@ -1,0 +1,448 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+using com.alremex.generic;
+using com.alremex.jbj;
+using com.alremex.meat;
+
+namespace JetboardJoust.Tests
+{
+    /// <summary>
+    /// Play from the main menu: a new game, then out through pause, "exit game", yes.
+    /// </summary>
+    public static class Play
+    {
+        public static JBJGame Game
+        {
+            get { return GameHost.Movie.Stage as JBJGame; }
+        }
+
+        /// <summary>
+        /// "start game", the controls card, a key, then the level's teleport-in until play starts.
+        /// </summary>
+        public static JBJGame NewGame()
+        {
+            GameHost.Start();
+            Assert.Equal(MenuMovie.STATE_MAIN_MENU, GameHost.Movie.State);
+            GameHost.Press(Keys.Enter);
+            GameHost.RunUntil(() => Game != null && Game.State == JBJGame.STATE_CONTROLLERS, 60);
+            GameHost.Press(Keys.Enter);
+            GameHost.RunUntil(() => Game.State == JBJGame.STATE_PLAYING, 900);
+            return Game;
+        }
+
+        /// <summary>
+        /// Runs a test on a new game and leaves the game at the main menu, whatever happens.
+        /// </summary>
+        public static void Run(Action<JBJGame> test)
+        {
+            JBJGame game = NewGame();
+            bool passed = false;
+            try
+            {
+                test(game);
+                passed = true;
+            }
+            finally
+            {
+                Pad.Reset();
+                try
+                {
+                    ToMainMenu();
+                }
+                catch (Exception) when (!passed)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Esc pauses; "exit game" (up from the first option) and yes end the game.
+        /// </summary>
+        public static void ToMainMenu()
+        {
+            foreach (Keys k in new[] { Keys.Left, Keys.Right, Keys.Up, Keys.Down, Keys.X, Keys.S })
+                GameHost.Release(k);
+            if (GameHost.Movie.State == MenuMovie.STATE_PLAY_GAME)
+            {
+                GameHost.Press(Keys.Escape);
+                GameHost.RunUntil(() => GameHost.Movie.Menu != null, 60);
+                for (int i = 0; i < 10 && GameHost.Movie.Menu.CurrentSelection.ID != MenuMovie.OPTION_QUIT; i++)
+                    GameHost.Press(Keys.Up);
+                Dialog earlier = GameHost.Movie.Dialog;
+                GameHost.Press(Keys.Enter);
+                GameHost.RunUntil(() => GameHost.Movie.Dialog != earlier, 120);
+                GameHost.Press(Keys.Enter);
+            }
+            GameHost.RunUntil(() => GameHost.Movie.State == MenuMovie.STATE_MAIN_MENU && GameHost.Movie.Menu != null, 300);
+            GameHost.Frames(90);
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds, giving up after max frames.
+        /// </summary>
+        public static bool Within(int max, Func<bool> condition)
+        {
+            for (int i = 0; i < max && !condition(); i++)
+                GameHost.Frames(1);
+            return condition();
+        }
+
+        public static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        /// <summary>
+        /// The line the message bar shows.
+        /// </summary>
+        public static string Message(JBJGame game)
+        {
+            return ((DrawableGraphicalText)Field(game.Message, "dtext_messages")).Text;
+        }
+
+        public static int Count<T>(Scene scene)
+        {
+            int n = 0;
+            for (Sprite s = scene.Root; s != null; s = s.next)
+                if (s is T)
+                    n++;
+            return n;
+        }
+    }
+
+    /// <summary>
+    /// A virtual SDL game controller that MonoGame's GamePad reads as player one; it is plugged in
+    /// on first use and stays for the run. Buttons: 0 A, 1 B, 2 X, 3 Y; axes: 0 left x, 1 left y.
+    /// </summary>
+    public static class Pad
+    {
+        delegate int AttachVirtual(int type, int naxes, int nbuttons, int nhats);
+        delegate IntPtr GetJoystick(IntPtr controller);
+        delegate int SetAxis(IntPtr joystick, int axis, short value);
+        delegate int SetButton(IntPtr joystick, int button, byte value);
+        delegate void Update();
+
+        static IntPtr joystick;
+
+        static T Sdl<T>(string name) where T : Delegate
+        {
+            IntPtr lib = (IntPtr)typeof(GamePad).Assembly.GetType("Sdl").GetField("NativeLibrary", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).GetValue(null);
+            return Marshal.GetDelegateForFunctionPointer<T>(NativeLibrary.GetExport(lib, name));
+        }
+
+        static void Plug()
+        {
+            if (joystick != IntPtr.Zero)
+                return;
+            int index = Sdl<AttachVirtual>("SDL_JoystickAttachVirtual")(1, 6, 15, 0);
+            typeof(GamePad).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { index });
+            var pads = (System.Collections.IDictionary)typeof(GamePad).GetField("Gamepads", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            object info = pads[0];
+            joystick = Sdl<GetJoystick>("SDL_GameControllerGetJoystick")((IntPtr)info.GetType().GetField("Device").GetValue(info));
+        }
+
+        /// <summary>
+        /// Tilts the left stick; x and y run from -1 to 1, up is negative y as SDL has it.
+        /// </summary>
+        public static void Stick(float x, float y)
+        {
+            Plug();
+            Sdl<SetAxis>("SDL_JoystickSetVirtualAxis")(joystick, 0, (short)(x * 32767));
+            Sdl<SetAxis>("SDL_JoystickSetVirtualAxis")(joystick, 1, (short)(y * 32767));
+            Sdl<Update>("SDL_JoystickUpdate")();
+        }
+
+        public static void Button(int button, bool down)
+        {
+            Plug();
+            Sdl<SetButton>("SDL_JoystickSetVirtualButton")(joystick, button, (byte)(down ? 1 : 0));
+            Sdl<Update>("SDL_JoystickUpdate")();
+        }
+
+        /// <summary>
+        /// Presses and releases a button, a frame each, then lets the game settle.
+        /// </summary>
+        public static void Press(int button, int settle = 30)
+        {
+            Button(button, true);
+            GameHost.Frames(1);
+            Button(button, false);
+            GameHost.Frames(1 + settle);
+        }
+
+        public static void Reset()
+        {
+            if (joystick == IntPtr.Zero)
+                return;
+            Stick(0, 0);
+            for (int b = 0; b < 4; b++)
+                Button(b, false);
+        }
+    }
+
+    [Collection("Game")]
+    public class PlayTests
+    {
+        /// <summary>
+        /// Runs frames with Up held whenever the board sinks below mid-screen, as a player keeps
+        /// it clear of the terrain.
+        /// </summary>
+        static void Aloft(JetBoard board, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                if (board.loc[1] > MenuMovie.GameHeight / 2)
+                    GameHost.Hold(Keys.Up);
+                else
+                    GameHost.Release(Keys.Up);
+                GameHost.Frames(1);
+            }
+            GameHost.Release(Keys.Up);
+        }
+
+        [Fact]
+        public void StartGameShowsTheControlsCardThenAKeyStartsLevelZero()
+        {
+            GameHost.Start();
+            World earlier = JBJGame.World;
+            GameHost.Press(Keys.Enter);
+            GameHost.RunUntil(() => Play.Game != null, 60);
+            JBJGame game = Play.Game;
+            Assert.Equal(JBJGame.STATE_CONTROLLERS, game.State);
+            // The card waits for a key.
+            GameHost.Frames(120);
+            Assert.Equal(JBJGame.STATE_CONTROLLERS, game.State);
+            Assert.Null(game.player);
+
+            GameHost.Press(Keys.Enter);
+            GameHost.RunUntil(() => game.State == JBJGame.STATE_ENTER_LEVEL, 120);
+            Assert.Equal(0, game.LevelRow);
+            Assert.Equal(0, game.LevelCol);
+            World world = JBJGame.World;
+            Assert.NotNull(world);
+            Assert.NotSame(earlier, world);
+            Assert.True(world.Terrain.Root != null);
+            Assert.True(world.AttackWave.HasMoreBatches);
+            Assert.Equal(10, world.BabiesRemaining);
+            // A fresh save has only the pistol, which no crate offers.
+            Assert.Equal(0, Play.Count<WeaponCrate>(world.Pickups));
+            Assert.NotNull(game.Hud.Scanner);
+            Assert.Equal(2, game.Lives);
+            Assert.Equal(3, game.Rockets);
+            Assert.Equal(0, game.Score);
+            Assert.Equal(0, game.Cash);
+            Assert.Equal("pistol", game.Hud.Weapon.Name);
+
+            GameHost.RunUntil(() => game.State == JBJGame.STATE_PLAYING, 900);
+            Assert.False(game.player.IsDead);
+            Assert.False(game.player.IsTeleporting);
+            Assert.True(game.board.CarryingRider);
+            Play.ToMainMenu();
+        }
+
+        [Fact]
+        public void ArrowKeysAndTheStickFlyTheBoardRoundTheWrappedWorld()
+        {
+            Play.Run(game =>
+            {
+                JetBoard board = game.board;
+                World world = JBJGame.World;
+                float y = board.loc[1];
+                GameHost.Hold(Keys.Up);
+                GameHost.Frames(30);
+                Assert.True(board.VMotion.Velocity < 0);
+                Assert.True(board.loc[1] < y - 100);
+                GameHost.Release(Keys.Up);
+
+                GameHost.Hold(Keys.Right);
+                Aloft(board, 20);
+                Assert.True(board.HVelocity > 0);
+                Assert.True(board.FlipHorizontal);
+                GameHost.Release(Keys.Right);
+                GameHost.Hold(Keys.Left);
+                Aloft(board, 40);
+                Assert.True(board.HVelocity < 0);
+                Assert.False(board.FlipHorizontal);
+
+                // Down brakes: sideways speed falls away while the board is pushed down.
+                float speed = board.HVelocity;
+                GameHost.Hold(Keys.Down);
+                GameHost.Frames(8);
+                Assert.True(board.DownThrust);
+                Assert.True(board.HVelocity > speed / 2 && board.HVelocity <= 0);
+                GameHost.Release(Keys.Down);
+                GameHost.Release(Keys.Left);
+
+                // The stick: up, then right, then fully down to brake.
+                y = board.loc[1];
+                Pad.Stick(0, -1);
+                GameHost.Frames(15);
+                Assert.True(board.VMotion.Velocity < 0);
+                Assert.True(board.loc[1] < y);
+                Pad.Stick(1, 0);
+                Aloft(board, 30);
+                Assert.True(board.HVelocity > 0);
+                speed = board.HVelocity;
+                Pad.Stick(0, 1);
+                GameHost.Frames(8);
+                Assert.True(board.DownThrust);
+                Assert.True(board.HVelocity < speed / 2 && board.HVelocity >= 0);
+                Pad.Stick(0, 0);
+
+                // Placed just short of the world's right end, the board flies on round to its start.
+                board.loc[0] = world.Width - 100;
+                board.loc[1] = MenuMovie.GameHeight / 3;
+                board.ResetPreviousPosition();
+                board.PositionRider();
+                game.player.ResetPreviousPosition();
+                game.Camera.Reset();
+                GameHost.Hold(Keys.Right);
+                Aloft(board, 30);
+                Assert.InRange(board.loc[0], 0, 400);
+                Assert.InRange(world.CameraX, -MenuMovie.GameWidth, board.loc[0]);
+                Assert.True(board.CarryingRider);
+            });
+        }
+    
+        [Fact]
+        public void XAndPadAFireThePistolDownToOutOfAmmo()
+        {
+            Play.Run(game =>
+            {
+                Weapon pistol = game.board.Weapon;
+                Assert.Same(JetBoard.DefaultWeapon, pistol);
+                Assert.Equal(24, pistol.Ammo);
+                GameHost.Press(Keys.X, 0);
+                Assert.Equal(23, pistol.Ammo);
+                Assert.Single(Bullets());
+                GameHost.Frames(10);
+                Pad.Press(0, 6);
+                Assert.Equal(22, pistol.Ammo);
+
+                // A clip is 12 shots and reloads when the trigger rests.
+                for (int i = 0; i < 60 && pistol.Ammo > 0; i++)
+                    GameHost.Press(Keys.X, 6);
+                Assert.Equal(0, pistol.Ammo);
+                Assert.Equal("out of ammo", Play.Message(game));
+
+                // Fire on an empty pistol shoots nothing and tells of it again.
+                GameHost.Frames(20);
+                var before = Bullets();
+                Assert.True((int)Play.Field(game.Message, "countdown") <= 100);
+                GameHost.Press(Keys.X, 0);
+                Assert.Equal(0, pistol.Ammo);
+                Assert.Empty(Bullets().Except(before));
+                Assert.True((int)Play.Field(game.Message, "countdown") > 100);
+                Assert.Equal("out of ammo", Play.Message(game));
+                Assert.Equal(0, game.Hud.Ammo);
+            });
+        }
+
+        [Fact]
+        public void CatchingAShotgunBoardUnlocksTheShotgunWhoseCrateSwitchesToIt()
+        {
+            Play.Run(game =>
+            {
+                Shotgun shotgun = game.GetWeaponFromPlayerState<Shotgun>();
+                Assert.True(shotgun.Locked);
+                // The first shot makes it a fair game, and the first wave comes in.
+                GameHost.Press(Keys.X, 0);
+                EnemySurfer enemy = null;
+                Assert.True(Play.Within(600, () => (enemy = FirstArrived<EnemySurfer>()) != null));
+                // Shotgun surfers come from row 1 on; this one is armed as CreateRider arms them.
+                enemy.Board.Weapon = new Shotgun();
+                Board dropped = enemy.Board;
+                enemy.TakeDamage(enemy.Health);
+                Assert.False(dropped.CarryingRider);
+
+                // The falling board meets the player.
+                dropped.loc[0] = game.player.loc[0];
+                dropped.loc[1] = game.player.loc[1];
+                dropped.ResetPreviousPosition();
+                GameHost.Frames(2);
+                Assert.False(shotgun.Locked);
+                Assert.Equal("unlocked shotgun", Play.Message(game));
+                // The pistol also gains a clip, up to what it holds.
+                Assert.Equal(game.board.Weapon.MaxAmmo, game.board.Weapon.Ammo);
+                WeaponCrate crate = null;
+                for (Sprite s = JBJGame.World.Pickups.Root; s != null; s = s.next)
+                    if (s is WeaponCrate)
+                        crate = (WeaponCrate)s;
+                Assert.Same(shotgun, crate.Weapon);
+
+                // The crate drops onto the player, who takes the shotgun and leaves the pistol.
+                crate.loc[0] = game.player.loc[0];
+                Assert.True(Play.Within(300, () => game.board.Weapon == shotgun));
+                Assert.Same(JetBoard.DefaultWeapon, crate.Weapon);
+                Assert.Equal("shotgun", game.Hud.Weapon.Name);
+            });
+        }
+
+        [Fact]
+        public void SAndPadBSpendARocketOnEachJumpAttack()
+        {
+            Play.Run(game =>
+            {
+                JetBoard board = game.board;
+                Player player = game.player;
+                // Each jump starts high, clear of the terrain the board flies level into.
+                Action<Action> jump = press =>
+                {
+                    GameHost.Hold(Keys.Up);
+                    GameHost.Frames(45);
+                    GameHost.Release(Keys.Up);
+                    press();
+                };
+                jump(() => GameHost.Press(Keys.S, 0));
+                Assert.Equal(2, game.Rockets);
+                Assert.Equal(2, game.Hud.Rockets);
+                Assert.True(board.JumpLock);
+                Assert.Equal(Player.STATE_STRIKING, player.State);
+                Assert.True(Math.Abs(board.HVelocity) > game.BOARD_MAX_H_VELOCITY);
+                // The rider comes down on the board again.
+                Assert.True(Play.Within(300, () => player.State == Player.STATE_ALIVE && !board.JumpLock));
+
+                jump(() => Pad.Press(1, 0));
+                Assert.Equal(1, game.Rockets);
+                Assert.Equal(Player.STATE_STRIKING, player.State);
+                Assert.True(Play.Within(300, () => player.State == Player.STATE_ALIVE));
+                jump(() => GameHost.Press(Keys.S, 0));
+                Assert.True(Play.Within(300, () => player.State == Player.STATE_ALIVE));
+                Assert.Equal(0, game.Rockets);
+
+                // With no rockets left, S does nothing.
+                GameHost.Press(Keys.S, 0);
+                Assert.Equal(0, game.Rockets);
+                Assert.Equal(Player.STATE_ALIVE, player.State);
+                Assert.False(board.JumpLock);
+            });
+        }
+
+        /// <summary>
+        /// The player's bullets in flight.
+        /// </summary>
+        static System.Collections.Generic.List<Sprite> Bullets()
+        {
+            var list = new System.Collections.Generic.List<Sprite>();
+            for (Sprite s = JBJGame.World.Projectiles.Root; s != null; s = s.next)
+                if (s is PistolBullet && ((PistolBullet)s).Affiliation == Affiliation.Good)
+                    list.Add(s);
+            return list;
+        }
+
+        /// <summary>
+        /// The first enemy of the given kind that has finished teleporting in, or null.
+        /// </summary>
+        static T FirstArrived<T>() where T : Character
+        {
+            for (Sprite s = JBJGame.World.Enemies.Root; s != null; s = s.next)
+                if (s is T && !((T)s).IsTeleporting && ((T)s).Health > 0)
+                    return (T)s;
+            return null;
+        }
+    }
+}
