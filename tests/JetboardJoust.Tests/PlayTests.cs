@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -7,6 +8,7 @@ using Xunit;
 using com.alremex.generic;
 using com.alremex.jbj;
 using com.alremex.meat;
+using com.galvetia.genericarcade;
 
 namespace JetboardJoust.Tests
 {
@@ -185,7 +187,7 @@ namespace JetboardJoust.Tests
     }
 
     [Collection("Game")]
-    public class PlayTests
+    public partial class PlayTests
     {
         /// <summary>
         /// Runs frames with Up held whenever the board sinks below mid-screen, as a player keeps
@@ -210,38 +212,55 @@ namespace JetboardJoust.Tests
             GameHost.Start();
             World earlier = JBJGame.World;
             GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => Play.Game != null, 60);
-            JBJGame game = Play.Game;
-            Assert.Equal(JBJGame.STATE_CONTROLLERS, game.State);
-            // The card waits for a key.
-            GameHost.Frames(120);
-            Assert.Equal(JBJGame.STATE_CONTROLLERS, game.State);
-            Assert.Null(game.player);
+            try
+            {
+                GameHost.RunUntil(() => Play.Game != null, 60);
+                JBJGame game = Play.Game;
+                // The card waits for a key.
+                GameHost.Frames(120);
+                Assert.Equal(JBJGame.STATE_CONTROLLERS, game.State);
+                Assert.NotNull(Card(game));
+                Assert.Null(game.player);
 
-            GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => game.State == JBJGame.STATE_ENTER_LEVEL, 120);
-            Assert.Equal(0, game.LevelRow);
-            Assert.Equal(0, game.LevelCol);
-            World world = JBJGame.World;
-            Assert.NotNull(world);
-            Assert.NotSame(earlier, world);
-            Assert.True(world.Terrain.Root != null);
-            Assert.True(world.AttackWave.HasMoreBatches);
-            Assert.Equal(10, world.BabiesRemaining);
-            // A fresh save has only the pistol, which no crate offers.
-            Assert.Equal(0, Play.Count<WeaponCrate>(world.Pickups));
-            Assert.NotNull(game.Hud.Scanner);
-            Assert.Equal(2, game.Lives);
-            Assert.Equal(3, game.Rockets);
-            Assert.Equal(0, game.Score);
-            Assert.Equal(0, game.Cash);
-            Assert.Equal("pistol", game.Hud.Weapon.Name);
+                GameHost.Press(Keys.Enter);
+                GameHost.RunUntil(() => game.State == JBJGame.STATE_ENTER_LEVEL, 120);
+                Assert.Null(Card(game));
+                Assert.Equal(0, game.LevelRow);
+                Assert.Equal(0, game.LevelCol);
+                World world = JBJGame.World;
+                Assert.NotSame(earlier, world);
+                Assert.NotNull(world.Terrain.Root);
+                Assert.True(world.AttackWave.HasMoreBatches);
+                Assert.Equal(10, world.BabiesRemaining);
+                // A fresh save has only the pistol, which no crate offers.
+                Assert.Equal(0, Play.Count<WeaponCrate>(world.Pickups));
+                Assert.NotNull(game.Hud.Scanner);
+                Assert.Equal(2, game.Lives);
+                Assert.Equal(3, game.Rockets);
+                Assert.Equal(0, game.Score);
+                Assert.Equal(0, game.Cash);
+                Assert.Equal("pistol", game.Hud.Weapon.Name);
 
-            GameHost.RunUntil(() => game.State == JBJGame.STATE_PLAYING, 900);
-            Assert.False(game.player.IsDead);
-            Assert.False(game.player.IsTeleporting);
-            Assert.True(game.board.CarryingRider);
-            Play.ToMainMenu();
+                GameHost.RunUntil(() => game.State == JBJGame.STATE_PLAYING, 900);
+                Assert.False(game.player.IsDead);
+                Assert.False(game.player.IsTeleporting);
+                Assert.True(game.board.CarryingRider);
+            }
+            finally
+            {
+                Play.ToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// The controls card on the game's stage, or null.
+        /// </summary>
+        static Sprite Card(JBJGame game)
+        {
+            for (Sprite s = game.Root; s != null; s = s.next)
+                if (s.ID == JBJGame.ID_CONTROLLERS)
+                    return s;
+            return null;
         }
 
         [Fact]
@@ -425,9 +444,9 @@ namespace JetboardJoust.Tests
         /// <summary>
         /// The player's bullets in flight.
         /// </summary>
-        static System.Collections.Generic.List<Sprite> Bullets()
+        static List<Sprite> Bullets()
         {
-            var list = new System.Collections.Generic.List<Sprite>();
+            var list = new List<Sprite>();
             for (Sprite s = JBJGame.World.Projectiles.Root; s != null; s = s.next)
                 if (s is PistolBullet && ((PistolBullet)s).Affiliation == Affiliation.Good)
                     list.Add(s);

@@ -24,8 +24,10 @@ namespace JetboardJoust.Tests
             // The list wraps: up from "start game" is "exit game".
             GameHost.Press(Keys.Up);
             Assert.Equal(MenuMovie.OPTION_QUIT, GameHost.Movie.Menu.CurrentSelection.ID);
+            // Earlier tests may leave their last dialog behind; wait for this one.
+            Dialog earlier = GameHost.Movie.Dialog;
             GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => GameHost.Movie.Dialog != null, 300);
+            GameHost.RunUntil(() => GameHost.Movie.Dialog != earlier, 300);
 
             GameHost.Game.Exiting += (sender, args) => throw new GameExited();
             Assert.Throws<GameExited>(() =>
