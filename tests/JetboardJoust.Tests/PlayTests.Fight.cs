@@ -17,17 +17,17 @@ namespace JetboardJoust.Tests
         [Fact]
         public void WavesComeOnceThePlayerMovesAndShotEnemiesScoreByCombo()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 World world = JBJGame.World;
                 // Enemies wait until the player makes a move.
                 GameHost.Frames(60);
-                Assert.Equal(0, Play.Count<IEnemy>(world.Enemies));
+                Assert.Equal(0, InPlay.Count<IEnemy>(world.Enemies));
                 GameHost.Press(Keys.X, 0);
-                Assert.True(Play.Within(10, () => Play.Count<IEnemy>(world.Enemies) > 0));
+                Assert.True(InPlay.Within(10, () => InPlay.Count<IEnemy>(world.Enemies) > 0));
 
                 EnemySurfer first = null;
-                Assert.True(Play.Within(600, () => (first = FirstArrived<EnemySurfer>()) != null));
+                Assert.True(InPlay.Within(600, () => (first = FirstArrived<EnemySurfer>()) != null));
                 int cash = Cash(game);
                 Assert.True(ShootDown(game, first));
                 int score = first.Difficulty * 10;
@@ -41,14 +41,14 @@ namespace JetboardJoust.Tests
                 Assert.True(ShootDown(game, second));
                 Assert.Equal(score + second.Difficulty * 10 * 2, game.Score);
                 Assert.Equal(second.CashValue * 2, Cash(game) - cash);
-                Assert.Equal("combo x2", Play.Message(game));
+                Assert.Equal("combo x2", InPlay.Message(game));
             });
         }
 
         [Fact]
         public void EachScoreMilestoneDropsOneExtraLifeBubble()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 // The first comes at 10000, the next 15000 later, the one after 20000 later.
                 int[] scores = { 9999, 10000, 24999, 25000, 44999, 45000 };
@@ -56,7 +56,7 @@ namespace JetboardJoust.Tests
                 for (int i = 0; i < scores.Length; i++)
                 {
                     game.Score = scores[i];
-                    Assert.Equal(bubbles[i], Play.Count<ExtraLifeBubble>(JBJGame.World.Pickups));
+                    Assert.Equal(bubbles[i], InPlay.Count<ExtraLifeBubble>(JBJGame.World.Pickups));
                 }
             });
         }
@@ -64,11 +64,11 @@ namespace JetboardJoust.Tests
         [Fact]
         public void HudAndScannerFollowTheGame()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 Hud hud = game.Hud;
-                Func<string, int> shown = name => ((Digits)Play.Field(hud, name)).Display;
-                Func<string, string> text = name => ((DrawableGraphicalText)Play.Field(hud, name)).Text;
+                Func<string, int> shown = name => ((Digits)InPlay.Field(hud, name)).Display;
+                Func<string, string> text = name => ((DrawableGraphicalText)InPlay.Field(hud, name)).Text;
                 Assert.Equal("level:01-01", text("dtext_level"));
                 Assert.Equal("pistol+1", text("dtext_weapon"));
                 Assert.Equal(2, shown("digits_lives"));
@@ -87,20 +87,20 @@ namespace JetboardJoust.Tests
                 // Score and cash roll to their new values.
                 game.Score += 1230;
                 game.Cash += 57;
-                Assert.True(Play.Within(150, () => shown("digits_score") == game.Score && shown("digits_cash") == game.Cash));
+                Assert.True(InPlay.Within(150, () => shown("digits_score") == game.Score && shown("digits_cash") == game.Cash));
                 Assert.True(game.Score >= 1230 && game.Cash >= 57);
                 game.Cash = 0;
-                Assert.True(Play.Within(60, () => shown("digits_cash") == 0));
+                Assert.True(InPlay.Within(60, () => shown("digits_cash") == 0));
                 game.Lives = -1;
                 GameHost.Frames(1);
                 Assert.Equal(0, shown("digits_lives"));
                 game.Lives = 2;
-                Assert.True(Play.Within(300, () => game.player.State == Player.STATE_ALIVE));
+                Assert.True(InPlay.Within(300, () => game.player.State == Player.STATE_ALIVE));
 
                 // The scan is centred on the player, its copy filling the side the world wraps to.
                 Scanner scanner = hud.Scanner;
-                Sprite scan = (Sprite)Play.Field(scanner, "sprite_scan");
-                Sprite copy = (Sprite)Play.Field(scanner, "sprite_scan2");
+                Sprite scan = (Sprite)InPlay.Field(scanner, "sprite_scan");
+                Sprite copy = (Sprite)InPlay.Field(scanner, "sprite_scan2");
                 World world = JBJGame.World;
                 foreach (float x in new[] { world.Width * 0.1f, world.Width * 0.9f })
                 {
@@ -115,14 +115,14 @@ namespace JetboardJoust.Tests
                     else
                         Assert.Equal(scan.Right, copy.Left, 1);
                 }
-                Assert.True(Play.Within(60, () => scanner.ImpactInterference <= 0));
+                Assert.True(InPlay.Within(60, () => scanner.ImpactInterference <= 0));
             });
         }
 
         [Fact]
         public void LosingALifeLeavesABloodstainAndRespawnsHalfAWorldAway()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 TimeSpan timeout = JBJGame.ENEMY_AGGRESSION_TIMEOUT;
                 // The knocked-out player lies still this long before the birds come; cut short.
@@ -136,7 +136,7 @@ namespace JetboardJoust.Tests
                     Assert.Equal(1, game.Lives);
                     Assert.Equal(0, game.Cash);
                     Assert.Equal(120, player.LostCash);
-                    Assert.True(Play.Within(600, () => game.State == JBJGame.STATE_GAME_START1));
+                    Assert.True(InPlay.Within(600, () => game.State == JBJGame.STATE_GAME_START1));
                     Assert.Equal(Player.STATE_STUNNED, player.State);
 
                     GameHost.Press(Keys.Enter, 0);
@@ -148,7 +148,7 @@ namespace JetboardJoust.Tests
                     Assert.NotSame(player, game.player);
                     Assert.Equal(JBJGame.World.Width / 2, Math.Abs(game.player.loc[0] - stain.loc[0]), 1);
 
-                    Assert.True(Play.Within(900, () => game.State == JBJGame.STATE_PLAYING));
+                    Assert.True(InPlay.Within(900, () => game.State == JBJGame.STATE_PLAYING));
                     Assert.False(game.player.IsDead);
                     Assert.True(game.board.CarryingRider);
                     Assert.Same(stain, game.sprite_bloodstain);
@@ -164,7 +164,7 @@ namespace JetboardJoust.Tests
         [Fact]
         public void LosingTheLastLifeShowsGameOverThenAKeyRegistersTheScore()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 TimeSpan timeout = JBJGame.ENEMY_AGGRESSION_TIMEOUT;
                 JBJGame.ENEMY_AGGRESSION_TIMEOUT = TimeSpan.FromSeconds(1);
@@ -172,22 +172,22 @@ namespace JetboardJoust.Tests
                 {
                     GameHost.Press(Keys.X, 0);
                     EnemySurfer enemy = null;
-                    Assert.True(Play.Within(600, () => (enemy = FirstArrived<EnemySurfer>()) != null));
+                    Assert.True(InPlay.Within(600, () => (enemy = FirstArrived<EnemySurfer>()) != null));
                     Assert.True(ShootDown(game, enemy));
                     int score = game.Score;
                     Assert.True(score > 0);
 
                     game.Lives = 0;
                     game.player.TakeDamage(game.player.Health);
-                    Assert.True(Play.Within(600, () => game.State == JBJGame.STATE_GAME_OVER));
-                    Assert.Equal(1, Play.Count<HudGameOver>(JBJGame.World.Pickups));
+                    Assert.True(InPlay.Within(600, () => game.State == JBJGame.STATE_GAME_OVER));
+                    Assert.Equal(1, InPlay.Count<HudGameOver>(JBJGame.World.Pickups));
                     GameHost.Frames(120);
 
                     GameHost.Press(Keys.Enter, 0);
                     GameHost.RunUntil(() => GameHost.Movie.State == MenuMovie.STATE_REGISTER_HIGHSCORE, 60);
-                    Assert.Equal(score, (int)Play.Field(GameHost.Movie.HighscoreAgent, "r_score"));
+                    Assert.Equal(score, (int)InPlay.Field(GameHost.Movie.HighscoreAgent, "r_score"));
                     // Gamepad X cancels the entry.
-                    Pad.Press(2);
+                    VirtualPad.Press(2);
                     GameHost.RunUntil(() => GameHost.Movie.State == MenuMovie.STATE_MAIN_MENU, 60);
                 }
                 finally

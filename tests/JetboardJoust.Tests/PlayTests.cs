@@ -15,7 +15,7 @@ namespace JetboardJoust.Tests
     /// <summary>
     /// Play from the main menu: a new game, then out through pause, "exit game", yes.
     /// </summary>
-    public static class Play
+    public static class InPlay
     {
         public static JBJGame Game
         {
@@ -50,7 +50,7 @@ namespace JetboardJoust.Tests
             }
             finally
             {
-                Pad.Reset();
+                VirtualPad.Reset();
                 try
                 {
                     ToMainMenu();
@@ -120,7 +120,7 @@ namespace JetboardJoust.Tests
     /// A virtual SDL game controller that MonoGame's GamePad reads as player one; it is plugged in
     /// on first use and stays for the run. Buttons: 0 A, 1 B, 2 X, 3 Y; axes: 0 left x, 1 left y.
     /// </summary>
-    public static class Pad
+    public static class VirtualPad
     {
         delegate int AttachVirtual(int type, int naxes, int nbuttons, int nhats);
         delegate IntPtr GetJoystick(IntPtr controller);
@@ -214,8 +214,8 @@ namespace JetboardJoust.Tests
             GameHost.Press(Keys.Enter);
             try
             {
-                GameHost.RunUntil(() => Play.Game != null, 60);
-                JBJGame game = Play.Game;
+                GameHost.RunUntil(() => InPlay.Game != null, 60);
+                JBJGame game = InPlay.Game;
                 // The card waits for a key.
                 GameHost.Frames(120);
                 Assert.Equal(JBJGame.STATE_CONTROLLERS, game.State);
@@ -233,7 +233,7 @@ namespace JetboardJoust.Tests
                 Assert.True(world.AttackWave.HasMoreBatches);
                 Assert.Equal(10, world.BabiesRemaining);
                 // A fresh save has only the pistol, which no crate offers.
-                Assert.Equal(0, Play.Count<WeaponCrate>(world.Pickups));
+                Assert.Equal(0, InPlay.Count<WeaponCrate>(world.Pickups));
                 Assert.NotNull(game.Hud.Scanner);
                 Assert.Equal(2, game.Lives);
                 Assert.Equal(3, game.Rockets);
@@ -248,7 +248,7 @@ namespace JetboardJoust.Tests
             }
             finally
             {
-                Play.ToMainMenu();
+                InPlay.ToMainMenu();
             }
         }
 
@@ -266,7 +266,7 @@ namespace JetboardJoust.Tests
         [Fact]
         public void ArrowKeysAndTheStickFlyTheBoardRoundTheWrappedWorld()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 JetBoard board = game.board;
                 World world = JBJGame.World;
@@ -298,19 +298,19 @@ namespace JetboardJoust.Tests
 
                 // The stick: up, then right, then fully down to brake.
                 y = board.loc[1];
-                Pad.Stick(0, -1);
+                VirtualPad.Stick(0, -1);
                 GameHost.Frames(15);
                 Assert.True(board.VMotion.Velocity < 0);
                 Assert.True(board.loc[1] < y);
-                Pad.Stick(1, 0);
+                VirtualPad.Stick(1, 0);
                 Aloft(board, 30);
                 Assert.True(board.HVelocity > 0);
                 speed = board.HVelocity;
-                Pad.Stick(0, 1);
+                VirtualPad.Stick(0, 1);
                 GameHost.Frames(8);
                 Assert.True(board.DownThrust);
                 Assert.True(board.HVelocity < speed / 2 && board.HVelocity >= 0);
-                Pad.Stick(0, 0);
+                VirtualPad.Stick(0, 0);
 
                 // Placed just short of the world's right end, the board flies on round to its start.
                 board.loc[0] = world.Width - 100;
@@ -330,7 +330,7 @@ namespace JetboardJoust.Tests
         [Fact]
         public void XAndPadAFireThePistolDownToOutOfAmmo()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 Weapon pistol = game.board.Weapon;
                 Assert.Same(JetBoard.DefaultWeapon, pistol);
@@ -339,24 +339,24 @@ namespace JetboardJoust.Tests
                 Assert.Equal(23, pistol.Ammo);
                 Assert.Single(Bullets());
                 GameHost.Frames(10);
-                Pad.Press(0, 6);
+                VirtualPad.Press(0, 6);
                 Assert.Equal(22, pistol.Ammo);
 
                 // A clip is 12 shots and reloads when the trigger rests.
                 for (int i = 0; i < 60 && pistol.Ammo > 0; i++)
                     GameHost.Press(Keys.X, 6);
                 Assert.Equal(0, pistol.Ammo);
-                Assert.Equal("out of ammo", Play.Message(game));
+                Assert.Equal("out of ammo", InPlay.Message(game));
 
                 // Fire on an empty pistol shoots nothing and tells of it again.
                 GameHost.Frames(20);
                 var before = Bullets();
-                Assert.True((int)Play.Field(game.Message, "countdown") <= 100);
+                Assert.True((int)InPlay.Field(game.Message, "countdown") <= 100);
                 GameHost.Press(Keys.X, 0);
                 Assert.Equal(0, pistol.Ammo);
                 Assert.Empty(Bullets().Except(before));
-                Assert.True((int)Play.Field(game.Message, "countdown") > 100);
-                Assert.Equal("out of ammo", Play.Message(game));
+                Assert.True((int)InPlay.Field(game.Message, "countdown") > 100);
+                Assert.Equal("out of ammo", InPlay.Message(game));
                 Assert.Equal(0, game.Hud.Ammo);
             });
         }
@@ -364,14 +364,14 @@ namespace JetboardJoust.Tests
         [Fact]
         public void CatchingAShotgunBoardUnlocksTheShotgunWhoseCrateSwitchesToIt()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 Shotgun shotgun = game.GetWeaponFromPlayerState<Shotgun>();
                 Assert.True(shotgun.Locked);
                 // The first shot makes it a fair game, and the first wave comes in.
                 GameHost.Press(Keys.X, 0);
                 EnemySurfer enemy = null;
-                Assert.True(Play.Within(600, () => (enemy = FirstArrived<EnemySurfer>()) != null));
+                Assert.True(InPlay.Within(600, () => (enemy = FirstArrived<EnemySurfer>()) != null));
                 // Shotgun surfers come from row 1 on; this one is armed as CreateRider arms them.
                 enemy.Board.Weapon = new Shotgun();
                 Board dropped = enemy.Board;
@@ -384,7 +384,7 @@ namespace JetboardJoust.Tests
                 dropped.ResetPreviousPosition();
                 GameHost.Frames(2);
                 Assert.False(shotgun.Locked);
-                Assert.Equal("unlocked shotgun", Play.Message(game));
+                Assert.Equal("unlocked shotgun", InPlay.Message(game));
                 // The pistol also gains a clip, up to what it holds.
                 Assert.Equal(game.board.Weapon.MaxAmmo, game.board.Weapon.Ammo);
                 WeaponCrate crate = null;
@@ -395,7 +395,7 @@ namespace JetboardJoust.Tests
 
                 // The crate drops onto the player, who takes the shotgun and leaves the pistol.
                 crate.loc[0] = game.player.loc[0];
-                Assert.True(Play.Within(300, () => game.board.Weapon == shotgun));
+                Assert.True(InPlay.Within(300, () => game.board.Weapon == shotgun));
                 Assert.Same(JetBoard.DefaultWeapon, crate.Weapon);
                 Assert.Equal("shotgun", game.Hud.Weapon.Name);
             });
@@ -404,7 +404,7 @@ namespace JetboardJoust.Tests
         [Fact]
         public void SAndPadBSpendARocketOnEachJumpAttack()
         {
-            Play.Run(game =>
+            InPlay.Run(game =>
             {
                 JetBoard board = game.board;
                 Player player = game.player;
@@ -423,14 +423,14 @@ namespace JetboardJoust.Tests
                 Assert.Equal(Player.STATE_STRIKING, player.State);
                 Assert.True(Math.Abs(board.HVelocity) > game.BOARD_MAX_H_VELOCITY);
                 // The rider comes down on the board again.
-                Assert.True(Play.Within(300, () => player.State == Player.STATE_ALIVE && !board.JumpLock));
+                Assert.True(InPlay.Within(300, () => player.State == Player.STATE_ALIVE && !board.JumpLock));
 
-                jump(() => Pad.Press(1, 0));
+                jump(() => VirtualPad.Press(1, 0));
                 Assert.Equal(1, game.Rockets);
                 Assert.Equal(Player.STATE_STRIKING, player.State);
-                Assert.True(Play.Within(300, () => player.State == Player.STATE_ALIVE));
+                Assert.True(InPlay.Within(300, () => player.State == Player.STATE_ALIVE));
                 jump(() => GameHost.Press(Keys.S, 0));
-                Assert.True(Play.Within(300, () => player.State == Player.STATE_ALIVE));
+                Assert.True(InPlay.Within(300, () => player.State == Player.STATE_ALIVE));
                 Assert.Equal(0, game.Rockets);
 
                 // With no rockets left, S does nothing.
