@@ -167,7 +167,6 @@ namespace com.alremex.jbj
 				Gate.shader_appear.Parameters ["randomize"].SetValue (true);
 			}
 
-			g2.EndRendering ();
 			Gate.shader_appear.Parameters ["target"].SetValue (target_hlsl_scale);
 
 			g2.SpriteBatch.Begin (SpriteSortMode.Immediate, 
