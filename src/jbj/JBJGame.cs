@@ -165,8 +165,9 @@ namespace com.alremex.jbj {
 		/// InitCharacterState. A failed load therefore never leaves a partial list.
 		/// </summary>
 		private void LoadPlayerState() {
+			BinaryReader reader = null;
 			try {
-				BinaryReader reader = new BinaryReader( MEAT.Platform.ReadFromStorage( "playerstate" ) );
+				reader = new BinaryReader( MEAT.Platform.ReadFromStorage( "playerstate" ) );
 				// The list is replaced before any record is read. Entries are then added in the
 				// same order as InitCharacterState, so index 2, 3 and 4 hold the three weapons
 				// after either path.
@@ -193,6 +194,9 @@ namespace com.alremex.jbj {
 
 				reader.Close();
 			} catch( Exception e ) {
+				// A short file fails part-way; its stream is closed here too, or the save that
+				// follows cannot open the file.
+				if( reader != null ) reader.Close();
 				MEAT.Platform.Debug( e.ToString() );
 
 				MEAT.Platform.Debug( "*******************************************************************" );
