@@ -24,8 +24,10 @@ namespace JetboardJoust.Tests
             // The list wraps: up from "start game" is "exit game".
             GameHost.Press(Keys.Up);
             Assert.Equal(MenuMovie.OPTION_QUIT, GameHost.Movie.Menu.CurrentSelection.ID);
+            // Dialog still holds the last dialog shown (e.g. an earlier test's in-game quit).
+            var old = GameHost.Movie.Dialog;
             GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => GameHost.Movie.Dialog != null, 300);
+            GameHost.RunUntil(() => GameHost.Movie.Dialog != old, 300);
 
             GameHost.Game.Exiting += (sender, args) => throw new GameExited();
             Assert.Throws<GameExited>(() =>
