@@ -228,8 +228,8 @@ namespace com.alremex.generic
             base.AddedToScene(scene);
 
             // The arrows must exist before FramePage runs, because FramePage reads
-            // sprite_arrow_up.
-            InitArrows();
+            // sprite_arrow_up. Init also adds the menu icon that a tap leaves by.
+            Init();
 
             page_current = BuildPage(0);
             frame_current = FramePage(page_current);

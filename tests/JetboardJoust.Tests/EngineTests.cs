@@ -17,7 +17,7 @@ namespace JetboardJoust.Tests
         public void ASpriteAndActorLeavingTheWorldAreHandedOutAgain()
         {
             GameHost.Start();
-            GameHost.StartLevel();
+            GameHost.NewGame();
             Actor back = JBJGame.Game.actor_board_blast_back;
             Actor front = JBJGame.Game.actor_board_blast_front;
 
@@ -35,14 +35,14 @@ namespace JetboardJoust.Tests
             Assert.Same(sprite, sprite2);
             Assert.Same(front.getDrawable(0), actor2.getDrawable(0));
 
-            GameHost.QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
         public void AParticleFadesOverItsLifeAndLeavesAfterItsFrames()
         {
             GameHost.Start();
-            GameHost.StartLevel();
+            GameHost.NewGame();
             Player player = JBJGame.Game.player;
 
             // BasicExplosion's ash: opacity 0.75 tweened by -0.5 over its life.
@@ -60,14 +60,14 @@ namespace JetboardJoust.Tests
             GameHost.Frames(1);
             Assert.Null(FrontParticles());
 
-            GameHost.QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
         public void TheCameraEasesBackOntoTheRestingPlayerAndStops()
         {
             GameHost.Start();
-            GameHost.StartLevel();
+            GameHost.NewGame();
             Camera camera = JBJGame.Game.Camera;
             float x = (int)JBJGame.Game.player.loc[0];
             Assert.Equal(x, camera.X);
@@ -85,7 +85,7 @@ namespace JetboardJoust.Tests
             }
             Assert.Equal(x, camera.X);
 
-            GameHost.QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
@@ -104,37 +105,74 @@ namespace JetboardJoust.Tests
             Frames(1 + settle);
         }
 
-        // Engine tests: a level to run the engine in, and the way back to the menu.
+        /// <summary>
+        /// A tap at a point of the screen, as SDL's touch events give it to MonoGame's touch panel.
+        /// </summary>
+        public static void Tap(float x, float y)
+        {
+            MethodInfo add = typeof(TouchPanel).GetMethod("AddEvent", BindingFlags.NonPublic | BindingFlags.Static, null,
+                                                          new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null);
+            add.Invoke(null, new object[] { 1, TouchLocationState.Pressed, new Vector2(x, y) });
+            Frames(1);
+            add.Invoke(null, new object[] { 1, TouchLocationState.Released, new Vector2(x, y) });
+            Frames(30);
+        }
 
         /// <summary>
         /// From the main menu: "start game", a key on the controls card, then runs until play.
         /// </summary>
-        public static void StartLevel()
+        public static JBJGame NewGame()
         {
+            Start();
+            JBJGame old = Movie.Stage as JBJGame;
             for (int i = 0; i < 8 && Movie.Menu.CurrentSelection.ID != MenuMovie.OPTION_START_GAME; i++)
                 Press(Keys.Down);
             Press(Keys.Enter);
-            RunUntil(() => JBJGame.Game != null && JBJGame.Game.State == JBJGame.STATE_CONTROLLERS, 300);
-            Frames(60);
+            RunUntil(() => Movie.Stage is JBJGame g && g != old && g.State == JBJGame.STATE_CONTROLLERS, 300);
+            JBJGame game = (JBJGame)Movie.Stage;
             Press(Keys.Enter);
-            RunUntil(() => JBJGame.Game.State == JBJGame.STATE_PLAYING, 900);
+            RunUntil(() => game.State == JBJGame.STATE_PLAYING, 900);
+            return game;
         }
 
         /// <summary>
-        /// Pause, "exit game", yes: back at the main menu, ready for keys.
+        /// From a game: Esc, "exit game" (up from the top wraps to it), yes. Then, from wherever
+        /// the game went, waits for the main menu to pop in, ready for keys.
         /// </summary>
-        public static void QuitToMenu()
+        public static void BackToMenu()
         {
-            Press(Keys.Escape, 90);
-            Press(Keys.Up);
-            Assert.Equal(MenuMovie.OPTION_QUIT, Movie.Menu.CurrentSelection.ID);
-            // Movie.Dialog still holds the last dialog shown, so wait for a new one.
-            Dialog last = Movie.Dialog;
-            Press(Keys.Enter);
-            RunUntil(() => Movie.Dialog != null && Movie.Dialog != last, 300);
-            Press(Keys.Enter);
+            keys.Clear();
+            if (Movie.State == MenuMovie.STATE_PLAY_GAME)
+            {
+                Press(Keys.Escape);
+                RunUntil(() => Movie.State == MenuMovie.STATE_PAUSE_GAME && Movie.Menu != null, 120);
+                Frames(60);
+                for (int i = 0; i < 10 && Movie.Menu.CurrentSelection.ID != MenuMovie.OPTION_QUIT; i++)
+                    Press(Keys.Up, 60);
+                // Movie.Dialog still holds the last dialog shown, so wait for a new one.
+                Dialog earlier = Movie.Dialog;
+                Press(Keys.Enter);
+                RunUntil(() => Movie.Dialog != earlier, 120);
+                Press(Keys.Enter);
+            }
             RunUntil(() => Movie.State == MenuMovie.STATE_MAIN_MENU && Movie.Menu != null, 600);
             Frames(90);
+        }
+
+        /// <summary>
+        /// A private field, for what the game shows but keeps no public member for.
+        /// </summary>
+        public static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        /// <summary>
+        /// The line the game's message bar shows.
+        /// </summary>
+        public static string MessageText(JBJGame game)
+        {
+            return Field<DrawableGraphicalText>(game.Message, "dtext_messages").Text;
         }
     }
 

@@ -18,7 +18,7 @@ namespace JetboardJoust.Tests
         public void NewHighScoreNameIsEnteredSavedAndShownAlsoAfterRestart()
         {
             JBJMovie movie = MenuSteps.Movie;
-            MenuSteps.GameOver(MenuSteps.NewGame(), 5000);
+            MenuSteps.GameOver(GameHost.NewGame(), 5000);
             GameHost.RunUntil(() => movie.State == MenuMovie.STATE_REGISTER_HIGHSCORE, 60);
 
             // Up/down cycle the letter under the cursor, left/right move the cursor: "bb".
@@ -45,31 +45,31 @@ namespace JetboardJoust.Tests
             Assert.Equal(name, HighscoreAgent.DefaultName);
 
             GameHost.Press(Keys.Enter);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
         public void ScoreThatMissesTheTableShowsItThenAKeyReturnsToTheMenu()
         {
             JBJMovie movie = MenuSteps.Movie;
-            MenuSteps.GameOver(MenuSteps.NewGame(), 0);
+            MenuSteps.GameOver(GameHost.NewGame(), 0);
             GameHost.RunUntil(() => movie.State == MenuMovie.STATE_DISPLAY_HIGHSCORES, 60);
             Assert.Equal(1 + 10, MenuSteps.TableRows());
 
             GameHost.Press(Keys.Enter);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
         public void KeyboardACancelsNameEntryAndNothingIsStored()
         {
             JBJMovie movie = MenuSteps.Movie;
-            MenuSteps.GameOver(MenuSteps.NewGame(), 4000);
+            MenuSteps.GameOver(GameHost.NewGame(), 4000);
             GameHost.RunUntil(() => movie.State == MenuMovie.STATE_REGISTER_HIGHSCORE, 60);
             GameHost.Press(Keys.Up, 5);
 
             GameHost.Press(Keys.A);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
             for (int i = 0; i < 10; i++)
                 Assert.NotEqual(4000, movie.HighscoreAgent.getScore(0, i));
         }

@@ -25,15 +25,6 @@ namespace JetboardJoust.Tests
         }
 
         /// <summary>
-        /// Waits for the main menu to be built and to pop in, ready for keys.
-        /// </summary>
-        public static void BackAtMenu()
-        {
-            GameHost.RunUntil(() => Movie.State == MenuMovie.STATE_MAIN_MENU && Movie.Menu != null, 300);
-            GameHost.Frames(60);
-        }
-
-        /// <summary>
         /// Moves down the menu to the option with this id.
         /// </summary>
         public static void Select(int id)
@@ -76,20 +67,6 @@ namespace JetboardJoust.Tests
         {
             IsolatedStorageFile store = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
             return store.FileExists(name) ? new BinaryReader(MEAT.Platform.ReadFromStorage(name)) : null;
-        }
-
-        /// <summary>
-        /// Starts a game from the main menu and plays past the controls card into the first level.
-        /// </summary>
-        public static JBJGame NewGame()
-        {
-            Select(MenuMovie.OPTION_START_GAME);
-            GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => Movie.Stage is JBJGame g && g.State == JBJGame.STATE_CONTROLLERS, 300);
-            JBJGame game = (JBJGame)Movie.Stage;
-            GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => game.State == JBJGame.STATE_PLAYING, 900);
-            return game;
         }
 
         /// <summary>
@@ -150,7 +127,7 @@ namespace JetboardJoust.Tests
             GameHost.RunUntil(() => movie.State == MenuMovie.STATE_INSTRUCTIONS, 120);
 
             GameHost.Press(Keys.Enter);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -213,7 +190,7 @@ namespace JetboardJoust.Tests
             JBJMovie movie = MenuSteps.Movie;
             MenuSteps.Select(MenuMovie.OPTION_TOGGLE_MUSIC);
             GameHost.Press(Keys.Enter);
-            MenuSteps.NewGame();
+            GameHost.NewGame();
 
             // The game forces the music on for its effect songs; the pause menu and the main menu
             // after the game follow the player's setting again.
@@ -224,7 +201,7 @@ namespace JetboardJoust.Tests
             GameHost.Press(Keys.Enter);
             GameHost.RunUntil(() => movie.Dialog != before, 120);
             GameHost.Press(Keys.Enter);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
             Assert.False(MEAT.Platform.MediaInterface.MusicOn);
             Assert.NotEqual(MediaState.Playing, MediaPlayer.State);
 
@@ -254,13 +231,18 @@ namespace JetboardJoust.Tests
             GameHost.Press(Keys.Left, 90);
             Assert.Equal(10, page.GetValue(viewer));
             GameHost.Press(Keys.A);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
 
             MenuSteps.Select(MenuMovie.OPTION_ABOUT);
             GameHost.Press(Keys.Enter);
             GameHost.RunUntil(() => movie.State == MenuMovie.STATE_ABOUT, 120);
-            GameHost.Press(Keys.Space);
-            MenuSteps.BackAtMenu();
+            GameHost.Frames(60);
+            // The viewer's menu icon is the way out by touch.
+            Sprite icon = movie.Stage.Root;
+            while (icon.ID != 1)
+                icon = icon.next;
+            GameHost.Tap(icon.loc[0], icon.loc[1]);
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -286,14 +268,14 @@ namespace JetboardJoust.Tests
                 Assert.Equal(expected[i], movie.HighscoreAgent.getScore(0, i));
 
             GameHost.Press(Keys.Left);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
         public void EscPausesContinueResumesAndExitYesReturnsToTheMenu()
         {
             JBJMovie movie = MenuSteps.Movie;
-            JBJGame game = MenuSteps.NewGame();
+            JBJGame game = GameHost.NewGame();
 
             GameHost.Press(Keys.Escape, 60);
             Assert.Equal(MenuMovie.STATE_PAUSE_GAME, movie.State);
@@ -312,7 +294,7 @@ namespace JetboardJoust.Tests
             GameHost.Press(Keys.Enter);
             GameHost.RunUntil(() => movie.Dialog != before, 120);
             GameHost.Press(Keys.Enter);
-            MenuSteps.BackAtMenu();
+            GameHost.BackToMenu();
             Assert.Null(movie.PausedGame);
             Assert.NotSame(game, movie.Stage);
         }

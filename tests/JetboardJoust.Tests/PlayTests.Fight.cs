@@ -41,7 +41,7 @@ namespace JetboardJoust.Tests
                 Assert.True(ShootDown(game, second));
                 Assert.Equal(score + second.Difficulty * 10 * 2, game.Score);
                 Assert.Equal(second.CashValue * 2, Cash(game) - cash);
-                Assert.Equal("combo x2", InPlay.Message(game));
+                Assert.Equal("combo x2", GameHost.MessageText(game));
             });
         }
 
@@ -67,8 +67,8 @@ namespace JetboardJoust.Tests
             InPlay.Run(game =>
             {
                 Hud hud = game.Hud;
-                Func<string, int> shown = name => ((Digits)InPlay.Field(hud, name)).Display;
-                Func<string, string> text = name => ((DrawableGraphicalText)InPlay.Field(hud, name)).Text;
+                Func<string, int> shown = name => GameHost.Field<Digits>(hud, name).Display;
+                Func<string, string> text = name => GameHost.Field<DrawableGraphicalText>(hud, name).Text;
                 Assert.Equal("level:01-01", text("dtext_level"));
                 Assert.Equal("pistol+1", text("dtext_weapon"));
                 Assert.Equal(2, shown("digits_lives"));
@@ -99,8 +99,8 @@ namespace JetboardJoust.Tests
 
                 // The scan is centred on the player, its copy filling the side the world wraps to.
                 Scanner scanner = hud.Scanner;
-                Sprite scan = (Sprite)InPlay.Field(scanner, "sprite_scan");
-                Sprite copy = (Sprite)InPlay.Field(scanner, "sprite_scan2");
+                Sprite scan = GameHost.Field<Sprite>(scanner, "sprite_scan");
+                Sprite copy = GameHost.Field<Sprite>(scanner, "sprite_scan2");
                 World world = JBJGame.World;
                 foreach (float x in new[] { world.Width * 0.1f, world.Width * 0.9f })
                 {
@@ -185,7 +185,7 @@ namespace JetboardJoust.Tests
 
                     GameHost.Press(Keys.Enter, 0);
                     GameHost.RunUntil(() => GameHost.Movie.State == MenuMovie.STATE_REGISTER_HIGHSCORE, 60);
-                    Assert.Equal(score, (int)InPlay.Field(GameHost.Movie.HighscoreAgent, "r_score"));
+                    Assert.Equal(score, GameHost.Field<int>(GameHost.Movie.HighscoreAgent, "r_score"));
                     // Gamepad X cancels the entry.
                     VirtualPad.Press(2);
                     GameHost.RunUntil(() => GameHost.Movie.State == MenuMovie.STATE_MAIN_MENU, 60);

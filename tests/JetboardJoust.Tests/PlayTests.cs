@@ -23,25 +23,14 @@ namespace JetboardJoust.Tests
         }
 
         /// <summary>
-        /// "start game", the controls card, a key, then the level's teleport-in until play starts.
-        /// </summary>
-        public static JBJGame NewGame()
-        {
-            GameHost.Start();
-            Assert.Equal(MenuMovie.STATE_MAIN_MENU, GameHost.Movie.State);
-            GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => Game != null && Game.State == JBJGame.STATE_CONTROLLERS, 60);
-            GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => Game.State == JBJGame.STATE_PLAYING, 900);
-            return Game;
-        }
-
-        /// <summary>
         /// Runs a test on a new game and leaves the game at the main menu, whatever happens.
         /// </summary>
         public static void Run(Action<JBJGame> test)
         {
-            JBJGame game = NewGame();
+            // These jobs are played on a fresh save, whatever earlier tests stored.
+            GameHost.Start();
+            GameHost.ClearStorage();
+            JBJGame game = GameHost.NewGame();
             bool passed = false;
             try
             {
@@ -53,34 +42,12 @@ namespace JetboardJoust.Tests
                 VirtualPad.Reset();
                 try
                 {
-                    ToMainMenu();
+                    GameHost.BackToMenu();
                 }
                 catch (Exception) when (!passed)
                 {
                 }
             }
-        }
-
-        /// <summary>
-        /// Esc pauses; "exit game" (up from the first option) and yes end the game.
-        /// </summary>
-        public static void ToMainMenu()
-        {
-            foreach (Keys k in new[] { Keys.Left, Keys.Right, Keys.Up, Keys.Down, Keys.X, Keys.S })
-                GameHost.Release(k);
-            if (GameHost.Movie.State == MenuMovie.STATE_PLAY_GAME)
-            {
-                GameHost.Press(Keys.Escape);
-                GameHost.RunUntil(() => GameHost.Movie.Menu != null, 60);
-                for (int i = 0; i < 10 && GameHost.Movie.Menu.CurrentSelection.ID != MenuMovie.OPTION_QUIT; i++)
-                    GameHost.Press(Keys.Up);
-                Dialog earlier = GameHost.Movie.Dialog;
-                GameHost.Press(Keys.Enter);
-                GameHost.RunUntil(() => GameHost.Movie.Dialog != earlier, 120);
-                GameHost.Press(Keys.Enter);
-            }
-            GameHost.RunUntil(() => GameHost.Movie.State == MenuMovie.STATE_MAIN_MENU && GameHost.Movie.Menu != null, 300);
-            GameHost.Frames(90);
         }
 
         /// <summary>
@@ -91,19 +58,6 @@ namespace JetboardJoust.Tests
             for (int i = 0; i < max && !condition(); i++)
                 GameHost.Frames(1);
             return condition();
-        }
-
-        public static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        /// <summary>
-        /// The line the message bar shows.
-        /// </summary>
-        public static string Message(JBJGame game)
-        {
-            return ((DrawableGraphicalText)Field(game.Message, "dtext_messages")).Text;
         }
 
         public static int Count<T>(Scene scene)
@@ -210,6 +164,7 @@ namespace JetboardJoust.Tests
         public void StartGameShowsTheControlsCardThenAKeyStartsLevelZero()
         {
             GameHost.Start();
+            GameHost.ClearStorage();
             World earlier = JBJGame.World;
             GameHost.Press(Keys.Enter);
             try
@@ -248,7 +203,7 @@ namespace JetboardJoust.Tests
             }
             finally
             {
-                InPlay.ToMainMenu();
+                GameHost.BackToMenu();
             }
         }
 
@@ -346,17 +301,17 @@ namespace JetboardJoust.Tests
                 for (int i = 0; i < 60 && pistol.Ammo > 0; i++)
                     GameHost.Press(Keys.X, 6);
                 Assert.Equal(0, pistol.Ammo);
-                Assert.Equal("out of ammo", InPlay.Message(game));
+                Assert.Equal("out of ammo", GameHost.MessageText(game));
 
                 // Fire on an empty pistol shoots nothing and tells of it again.
                 GameHost.Frames(20);
                 var before = Bullets();
-                Assert.True((int)InPlay.Field(game.Message, "countdown") <= 100);
+                Assert.True(GameHost.Field<int>(game.Message, "countdown") <= 100);
                 GameHost.Press(Keys.X, 0);
                 Assert.Equal(0, pistol.Ammo);
                 Assert.Empty(Bullets().Except(before));
-                Assert.True((int)InPlay.Field(game.Message, "countdown") > 100);
-                Assert.Equal("out of ammo", InPlay.Message(game));
+                Assert.True(GameHost.Field<int>(game.Message, "countdown") > 100);
+                Assert.Equal("out of ammo", GameHost.MessageText(game));
                 Assert.Equal(0, game.Hud.Ammo);
             });
         }
@@ -384,7 +339,7 @@ namespace JetboardJoust.Tests
                 dropped.ResetPreviousPosition();
                 GameHost.Frames(2);
                 Assert.False(shotgun.Locked);
-                Assert.Equal("unlocked shotgun", InPlay.Message(game));
+                Assert.Equal("unlocked shotgun", GameHost.MessageText(game));
                 // The pistol also gains a clip, up to what it holds.
                 Assert.Equal(game.board.Weapon.MaxAmmo, game.board.Weapon.Ammo);
                 WeaponCrate crate = null;

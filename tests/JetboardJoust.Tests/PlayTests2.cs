@@ -38,7 +38,7 @@ namespace JetboardJoust.Tests
                 return;
             try
             {
-                QuitToMenu();
+                GameHost.BackToMenu();
             }
             catch (Exception)
             {
@@ -46,20 +46,6 @@ namespace JetboardJoust.Tests
         }
 
         #region Helpers
-
-        /// <summary>
-        /// The text on the game's message line (Message keeps it private).
-        /// </summary>
-        static string MessageText()
-        {
-            var text = (DrawableGraphicalText)typeof(Message).GetField("dtext_messages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(G.Message);
-            return text.Text;
-        }
-
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
 
         /// <summary>
         /// Runs frames until the condition holds, noting each message the game shows.
@@ -79,7 +65,7 @@ namespace JetboardJoust.Tests
         {
             bool done = condition();
             if (G != null && G.Message != null)
-                seen.Add(MessageText());
+                seen.Add(GameHost.MessageText(G));
             return done;
         }
 
@@ -89,35 +75,10 @@ namespace JetboardJoust.Tests
         /// </summary>
         static void StartPlaying(bool fairGame)
         {
-            GameHost.Start();
             seen.Clear();
-            JBJGame old = G;
-            GameHost.Press(Keys.Enter);
-            Run(() => G != old && G.State == JBJGame.STATE_CONTROLLERS, 300);
-            GameHost.Press(Keys.Enter);
-            Run(() => G.State == JBJGame.STATE_PLAYING, 900);
+            GameHost.NewGame();
             if (fairGame)
                 GameHost.Press(Keys.X, 0);
-        }
-
-        /// <summary>
-        /// Esc → pause menu → "exit game" (up from the top wraps to it) → yes → main menu.
-        /// </summary>
-        static void QuitToMenu()
-        {
-            MenuMovie movie = GameHost.Movie;
-            GameHost.Press(Keys.Escape);
-            GameHost.RunUntil(() => movie.State == MenuMovie.STATE_PAUSE_GAME && movie.Menu != null, 120);
-            GameHost.Frames(60);
-            GameHost.Press(Keys.Up, 60);
-            Assert.Equal(MenuMovie.OPTION_QUIT, movie.Menu.CurrentSelection.ID);
-            Dialog old = movie.Dialog;
-            GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => movie.Dialog != old, 120);
-            GameHost.Frames(30);
-            GameHost.Press(Keys.Enter);
-            GameHost.RunUntil(() => movie.State == MenuMovie.STATE_MAIN_MENU && movie.Menu != null, 300);
-            GameHost.Frames(90);
         }
 
         /// <summary>
@@ -371,7 +332,7 @@ namespace JetboardJoust.Tests
             Collect(new AmmoBubble());
             Assert.Equal(pistol.MaxAmmo, pistol.Ammo);
 
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -410,7 +371,7 @@ namespace JetboardJoust.Tests
             Assert.Equal(G.PlayerState.MaxLives, G.Lives);
             Assert.Contains("extra life", seen);
 
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -418,8 +379,8 @@ namespace JetboardJoust.Tests
         {
             DeletePlayerState();
             StartPlaying(false);
-            var indicator = Field<PickupIndicator>(G, "indicator_closest_ammo");
-            var detector = Field<PickupDetector>(G, "detector_closest_ammo");
+            var indicator = GameHost.Field<PickupIndicator>(G, "indicator_closest_ammo");
+            var detector = GameHost.Field<PickupDetector>(G, "detector_closest_ammo");
 
             // Two ammo bubbles off screen, the nearer one to the right. With a full gun neither
             // is pointed at.
@@ -453,7 +414,7 @@ namespace JetboardJoust.Tests
             Assert.Equal(Directions.Left, detector.Direction);
             Assert.True(detector.getFlag(Sprite.VISIBLE));
 
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -485,7 +446,7 @@ namespace JetboardJoust.Tests
             Assert.Equal(1, G.LevelRow);
             Assert.Equal(10, W.BabiesRemaining);
 
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -500,9 +461,9 @@ namespace JetboardJoust.Tests
             WaitForTally(W.BabiesRemaining, G.Score, G.Cash);
             GameHost.Press(Keys.X);
             Run(() => G.State == JBJGame.STATE_UPGRADES, 120);
-            var shop = Field<Upgrades>(G, "upgrades");
-            Func<IUpgradeable> item = () => Field<IUpgradeable>(shop, "current_item");
-            Func<string> text = () => Field<DrawableGraphicalText>(shop, "dtext_dialog").Text;
+            var shop = GameHost.Field<Upgrades>(G, "upgrades");
+            Func<IUpgradeable> item = () => GameHost.Field<IUpgradeable>(shop, "current_item");
+            Func<string> text = () => GameHost.Field<DrawableGraphicalText>(shop, "dtext_dialog").Text;
             GameHost.Frames(30);
             int cash = G.Cash;
 
@@ -543,7 +504,7 @@ namespace JetboardJoust.Tests
             Run(() => W != old && G.State == JBJGame.STATE_PLAYING, 900);
             Assert.Equal(1, G.LevelRow);
 
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -572,7 +533,7 @@ namespace JetboardJoust.Tests
             int cash = G.Cash;
             Assert.True(cash >= 827);
             Assert.Equal(new[] { 3, cash, 2, 4, 0, 1, 0, 0, 1 }, ReadPlayerState());
-            QuitToMenu();
+            GameHost.BackToMenu();
 
             // The next game, a new JBJGame, loads it.
             JBJGame first = G;
@@ -582,7 +543,7 @@ namespace JetboardJoust.Tests
             Assert.Equal(3, G.PlayerState.Level);
             Assert.Equal(4, G.GetWeaponFromPlayerState(typeof(Pistol)).Level);
             Assert.False(G.GetWeaponFromPlayerState(typeof(Shotgun)).Locked);
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -603,14 +564,14 @@ namespace JetboardJoust.Tests
             Assert.False(G.GetWeaponFromPlayerState(typeof(Pistol)).Locked);
             Assert.True(G.GetWeaponFromPlayerState(typeof(Shotgun)).Locked);
             Assert.Equal(defaults, ReadPlayerState());
-            QuitToMenu();
+            GameHost.BackToMenu();
 
             DeletePlayerState();
             StartPlaying(false);
             Assert.Equal(0, G.Cash);
             Assert.Equal(0, G.JetBoardState.Level);
             Assert.Equal(defaults, ReadPlayerState());
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -651,7 +612,7 @@ namespace JetboardJoust.Tests
             Assert.Contains(MustKill(), e => e is EnemyMutant);
             Assert.False(W.HasMutated);
 
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
 
         [Fact]
@@ -689,7 +650,7 @@ namespace JetboardJoust.Tests
             Assert.Contains(enemies, e => e is EnemyMutant);
             Assert.All(enemies.OfType<EnemySurfer>(), e => Assert.True(e is EnemyMutant || e.IsMutating));
 
-            QuitToMenu();
+            GameHost.BackToMenu();
         }
     }
 }
