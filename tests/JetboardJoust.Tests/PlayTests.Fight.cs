@@ -24,10 +24,10 @@ namespace JetboardJoust.Tests
                 GameHost.Frames(60);
                 Assert.Equal(0, InPlay.Count<IEnemy>(world.Enemies));
                 GameHost.Press(Keys.X, 0);
-                Assert.True(InPlay.Within(10, () => InPlay.Count<IEnemy>(world.Enemies) > 0));
+                GameHost.RunUntil(() => InPlay.Count<IEnemy>(world.Enemies) > 0, 10);
 
                 EnemySurfer first = null;
-                Assert.True(InPlay.Within(600, () => (first = FirstArrived<EnemySurfer>()) != null));
+                GameHost.RunUntil(() => (first = FirstArrived<EnemySurfer>()) != null, 600);
                 int cash = Cash(game);
                 Assert.True(ShootDown(game, first));
                 int score = first.Difficulty * 10;
@@ -87,15 +87,15 @@ namespace JetboardJoust.Tests
                 // Score and cash roll to their new values.
                 game.Score += 1230;
                 game.Cash += 57;
-                Assert.True(InPlay.Within(150, () => shown("digits_score") == game.Score && shown("digits_cash") == game.Cash));
+                GameHost.RunUntil(() => shown("digits_score") == game.Score && shown("digits_cash") == game.Cash, 150);
                 Assert.True(game.Score >= 1230 && game.Cash >= 57);
                 game.Cash = 0;
-                Assert.True(InPlay.Within(60, () => shown("digits_cash") == 0));
+                GameHost.RunUntil(() => shown("digits_cash") == 0, 60);
                 game.Lives = -1;
                 GameHost.Frames(1);
                 Assert.Equal(0, shown("digits_lives"));
                 game.Lives = 2;
-                Assert.True(InPlay.Within(300, () => game.player.State == Player.STATE_ALIVE));
+                GameHost.RunUntil(() => game.player.State == Player.STATE_ALIVE, 300);
 
                 // The scan is centred on the player, its copy filling the side the world wraps to.
                 Scanner scanner = hud.Scanner;
@@ -115,7 +115,7 @@ namespace JetboardJoust.Tests
                     else
                         Assert.Equal(scan.Right, copy.Left, 1);
                 }
-                Assert.True(InPlay.Within(60, () => scanner.ImpactInterference <= 0));
+                GameHost.RunUntil(() => scanner.ImpactInterference <= 0, 60);
             });
         }
 
@@ -136,7 +136,7 @@ namespace JetboardJoust.Tests
                     Assert.Equal(1, game.Lives);
                     Assert.Equal(0, game.Cash);
                     Assert.Equal(120, player.LostCash);
-                    Assert.True(InPlay.Within(600, () => game.State == JBJGame.STATE_GAME_START1));
+                    GameHost.RunUntil(() => game.State == JBJGame.STATE_GAME_START1, 600);
                     Assert.Equal(Player.STATE_STUNNED, player.State);
 
                     GameHost.Press(Keys.Enter, 0);
@@ -148,7 +148,7 @@ namespace JetboardJoust.Tests
                     Assert.NotSame(player, game.player);
                     Assert.Equal(JBJGame.World.Width / 2, Math.Abs(game.player.loc[0] - stain.loc[0]), 1);
 
-                    Assert.True(InPlay.Within(900, () => game.State == JBJGame.STATE_PLAYING));
+                    GameHost.RunUntil(() => game.State == JBJGame.STATE_PLAYING, 900);
                     Assert.False(game.player.IsDead);
                     Assert.True(game.board.CarryingRider);
                     Assert.Same(stain, game.sprite_bloodstain);
@@ -172,14 +172,14 @@ namespace JetboardJoust.Tests
                 {
                     GameHost.Press(Keys.X, 0);
                     EnemySurfer enemy = null;
-                    Assert.True(InPlay.Within(600, () => (enemy = FirstArrived<EnemySurfer>()) != null));
+                    GameHost.RunUntil(() => (enemy = FirstArrived<EnemySurfer>()) != null, 600);
                     Assert.True(ShootDown(game, enemy));
                     int score = game.Score;
                     Assert.True(score > 0);
 
                     game.Lives = 0;
                     game.player.TakeDamage(game.player.Health);
-                    Assert.True(InPlay.Within(600, () => game.State == JBJGame.STATE_GAME_OVER));
+                    GameHost.RunUntil(() => game.State == JBJGame.STATE_GAME_OVER, 600);
                     Assert.Equal(1, InPlay.Count<HudGameOver>(JBJGame.World.Pickups));
                     GameHost.Frames(120);
 

@@ -50,16 +50,6 @@ namespace JetboardJoust.Tests
             }
         }
 
-        /// <summary>
-        /// Runs frames until the condition holds, giving up after max frames.
-        /// </summary>
-        public static bool Within(int max, Func<bool> condition)
-        {
-            for (int i = 0; i < max && !condition(); i++)
-                GameHost.Frames(1);
-            return condition();
-        }
-
         public static int Count<T>(Scene scene)
         {
             int n = 0;
@@ -326,7 +316,7 @@ namespace JetboardJoust.Tests
                 // The first shot makes it a fair game, and the first wave comes in.
                 GameHost.Press(Keys.X, 0);
                 EnemySurfer enemy = null;
-                Assert.True(InPlay.Within(600, () => (enemy = FirstArrived<EnemySurfer>()) != null));
+                GameHost.RunUntil(() => (enemy = FirstArrived<EnemySurfer>()) != null, 600);
                 // Shotgun surfers come from row 1 on; this one is armed as CreateRider arms them.
                 enemy.Board.Weapon = new Shotgun();
                 Board dropped = enemy.Board;
@@ -350,7 +340,7 @@ namespace JetboardJoust.Tests
 
                 // The crate drops onto the player, who takes the shotgun and leaves the pistol.
                 crate.loc[0] = game.player.loc[0];
-                Assert.True(InPlay.Within(300, () => game.board.Weapon == shotgun));
+                GameHost.RunUntil(() => game.board.Weapon == shotgun, 300);
                 Assert.Same(JetBoard.DefaultWeapon, crate.Weapon);
                 Assert.Equal("shotgun", game.Hud.Weapon.Name);
             });
@@ -378,14 +368,14 @@ namespace JetboardJoust.Tests
                 Assert.Equal(Player.STATE_STRIKING, player.State);
                 Assert.True(Math.Abs(board.HVelocity) > game.BOARD_MAX_H_VELOCITY);
                 // The rider comes down on the board again.
-                Assert.True(InPlay.Within(300, () => player.State == Player.STATE_ALIVE && !board.JumpLock));
+                GameHost.RunUntil(() => player.State == Player.STATE_ALIVE && !board.JumpLock, 300);
 
                 jump(() => VirtualPad.Press(1, 0));
                 Assert.Equal(1, game.Rockets);
                 Assert.Equal(Player.STATE_STRIKING, player.State);
-                Assert.True(InPlay.Within(300, () => player.State == Player.STATE_ALIVE));
+                GameHost.RunUntil(() => player.State == Player.STATE_ALIVE, 300);
                 jump(() => GameHost.Press(Keys.S, 0));
-                Assert.True(InPlay.Within(300, () => player.State == Player.STATE_ALIVE));
+                GameHost.RunUntil(() => player.State == Player.STATE_ALIVE, 300);
                 Assert.Equal(0, game.Rockets);
 
                 // With no rockets left, S does nothing.
