@@ -59,12 +59,16 @@ namespace com.alremex.generic
         public override void keyDown(int k)
         {
             // Each listed game action code selects either the left or the right button. All other
-            // codes are ignored.
+            // codes, and the code of a button the dialog does not have, are ignored.
             switch (movie.getGameAction(k))
             {
                 case 11:
                 case 15:
                 case 42:
+                    if (String.IsNullOrEmpty(text_button_left))
+                    {
+                        break;
+                    }
                     action = ID_LEFT;
                     this.Fade();
                     break;
@@ -73,6 +77,10 @@ namespace com.alremex.generic
                 case 9:
                 case 17:
                 case 35:
+                    if (String.IsNullOrEmpty(text_button_right))
+                    {
+                        break;
+                    }
                     action = ID_RIGHT;
                     this.Fade();
                     break;
