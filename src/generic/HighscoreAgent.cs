@@ -878,7 +878,7 @@ namespace com.alremex.generic
                     if (event_type == PointerEvent.R)
                     {
                         text_entry.keyDown(Movie.KEY_UP);
-                        held_up = true;
+                        held_up = false;
                         return true;
                     }
                     else if (event_type == PointerEvent.D)
@@ -891,7 +891,7 @@ namespace com.alremex.generic
                     if (event_type == PointerEvent.R)
                     {
                         text_entry.keyDown(Movie.KEY_DOWN);
-                        held_down = true;
+                        held_down = false;
                         return true;
                     }
                     else if (event_type == PointerEvent.D)
