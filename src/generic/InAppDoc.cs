@@ -216,6 +216,10 @@ namespace com.alremex.generic
                 type = InAppDocElementType.Text;
                 // This advances into the paragraph's content. An empty or nested-markup paragraph
                 // yields null and is dropped by the page.
+                if (reader.IsEmptyElement)
+                {
+                    return null;
+                }
                 reader.Read();
                 if (reader.NodeType != XmlNodeType.Text)
                 {
