@@ -402,8 +402,8 @@ namespace com.alremex.generic
             int paragraphWidth = DefaultParagraphWidth;
 
             int width = (doc.NPages > 1 ?
-                (Movie.width - (ArrowMargin * 4)) +
-                MenuMovie.ArrowLeft.Bounds.IntWidth + MenuMovie.ArrowRight.Bounds.IntWidth :
+                (Movie.width - (ArrowMargin * 4)) -
+                MenuMovie.ArrowLeft.Bounds.IntWidth - MenuMovie.ArrowRight.Bounds.IntWidth :
                 Movie.width);
 
             if (paragraphWidth > width)
