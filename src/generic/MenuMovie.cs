@@ -338,8 +338,8 @@ namespace com.alremex.generic
 		/// </summary>
 		protected internal virtual void initConstants()
 		{
-			InitGameSize();
 			InitGridSize();
+			InitGameSize();
 			InitGraphicsScale();
 			
 			// Turns off texture filtering when art is scaled up.
@@ -370,7 +370,7 @@ namespace com.alremex.generic
 			}
 			
 			// GridSize depends on Movie.width and Movie.height, which are filled from the display
-			// here if still zero. That is why initConstants calls InitGameSize before this.
+			// here if still zero. That is why initConstants calls this before InitGameSize.
 			if (Orientation == Orientation.Portrait)
 			{
 				InitGridSizePortrait();
@@ -1132,6 +1132,11 @@ namespace com.alremex.generic
 			switch (id)
 			{
 				case OPTION_CONTINUE_GAME:
+					if (PausedGame == null)
+					{
+						StateNext = MenuMovie.STATE_PLAY_GAME;
+						break;
+					}
 					EndStatePauseGame();
 					InitStateResumeGame();
 					break;
@@ -1555,7 +1560,7 @@ namespace com.alremex.generic
 				contents.drawToScreen(contents.loc[0], contents.loc[1], g);
     			
     			g.EndRendering();
-				Sprite scaled = new Sprite(new Actor(image) { Scale = GraphicsScale });
+				Sprite scaled = new Sprite(new Actor(image) { Scale = AdjustForGraphicsScaling(1) });
 				scaled.loc[0] = scene.Bounds.Width / 2f;
 				scaled.loc[1] = scene.Bounds.Height / 2f;
 				
