@@ -1093,12 +1093,11 @@ namespace com.alremex.generic
         }
 
         /// <summary>
-        /// Drops the shared image pool for all menus, not only this one.
+        /// Removes this menu's options; the shared image pool is kept for all menus.
         /// </summary>
         public override void clear()
         {
             removeOptions();
-            options_images = null;
         }
 
         /// <summary>
@@ -1362,12 +1361,12 @@ namespace com.alremex.generic
             {
                 CancelSwipesHeld();
             }
-            if (event_type == com.alremex.meat.PointerEvent.PRESSED || event_type == com.alremex.meat.PointerEvent.DRAGGED)
+            if (event_type == com.alremex.meat.PointerEvent.PRESSED)
             {
                 swiped = false;
                 CancelSwipesHeld();
             }
-            // Swipe state is reset before the children see the event, so a new press or drag can
+            // Swipe state is reset before the children see the event, so a new press can
             // start a fresh swipe.
             if (base.pointerEvent(pe, event_type, x, y))
             {
