@@ -52,6 +52,7 @@ namespace com.alremex.jbj {
 
 		public Block (Actor actor)
 		{
+			SetDefaults();
 			Sprite s = Sprite.FromPool (actor);
 			addSprite(s);
 			calculateDefaultBounds();
