@@ -214,7 +214,7 @@ namespace com.alremex.jbj {
             case Directions.Left:
               if (threat < 0) {
                 threat *= 0.75f;
-              } else if (threat > 0 && keyheld < 0.9f) { // Too far behind
+              } else if (threat > 0 && keyheld < -0.9f) { // Too far behind
                 threat = float.MaxValue;
               }
               break;
