@@ -695,6 +695,7 @@ namespace com.alremex.jbj
 
             last = Tween.FromPool(0.5, 1, 12, Tween.SmoothEaseIn);
             last.MaxIterations = 1;
+            tween.NextTween = last;
 
             tween = Tween.FromPool(1, 0.9f, 12, Tween.SmoothEaseInOut);
             tween.MaxIterations = 2;
