@@ -28,10 +28,10 @@ namespace com.alremex.jbj {
         private Block block;
 
         /// <summary>
-        /// Static so the hurry-up nag is timed across all instances together. MinValue means the
+        /// Static so the hurry-up nag is timed across all instances together. MaxValue means the
         /// warning stays off until StartWarningTimer runs.
         /// </summary>
-        private static TimeSpan timespan_baiter_warning = TimeSpan.MinValue;
+        private static TimeSpan timespan_baiter_warning = TimeSpan.MaxValue;
         private static DateTime time_last_baiter_warning = DateTime.MinValue;
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace com.alremex.jbj {
             float x = JBJGame.Game.player.loc[0];
             float y = JBJGame.Game.player.loc[1] - ArcadeGame.GRID_SIZE * 4;
 
-            switch (retreat_counter % 3) {
+            switch (retreat_counter++ % 3) {
                 case 0:
                     x = JBJGame.Game.player.loc[0] - ArcadeGame.GRID_SIZE * 4;
                     break;
