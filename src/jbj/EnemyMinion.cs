@@ -136,9 +136,9 @@ namespace com.alremex.jbj
 			get { return 2; }
 		}
 		/// <summary>
-		/// Does not override the base member, so EnemyGeneric references still see the base value.
+		/// Overrides the base member, so EnemySurfer references see this value.
 		/// </summary>
-		public virtual int MaxBatchSize
+		public override int MaxBatchSize
 		{
 			get { return 24; }
 		}
