@@ -313,6 +313,7 @@ namespace com.alremex.jbj
 				Gravity = 0,
 				Tint = JBJGame.color_light
 			};
+			Explosions.particles_optimised.EmitParticles (pgs, parent.loc [0], parent.loc [1], 2, 30);
 
 			pgs = new ParticleEmitterState () {
 				Actor = JBJGame.Game.actor_particles_static_square_6,
@@ -329,6 +330,7 @@ namespace com.alremex.jbj
 				Gravity = 0,
 				Tint = JBJGame.color_mid
 			};
+			Explosions.particles_optimised.EmitParticles (pgs, parent.loc [0], parent.loc [1], 2, 30);
 
 		}
 
