@@ -349,16 +349,14 @@ public partial class JBJGame : ArcadeGame
             actor_enemy_bodyguard_land_short.Scale = SRC_GRAPHICS_SCALE;
             actor_enemy_bodyguard_land_short.FrameRate = 4;
             actor_enemy_bodyguard_land_short.MaxSequences = 1;
-            // This hand-off target and the next two lines name minion actors rather than bodyguard
-            // ones. A bodyguard therefore continues with minion sprites after landing.
-            actor_enemy_bodyguard_land_short.NextActor = actor_enemy_minion_surf[0];
-            actor_enemy_bodyguard_land_short.addDrawable(actor_enemy_minion_land_short.getFrame(0));
+            actor_enemy_bodyguard_land_short.NextActor = actor_enemy_bodyguard_surf[0];
+            actor_enemy_bodyguard_land_short.addDrawable(actor_enemy_bodyguard_land_short.getFrame(0));
             actor_enemy_bodyguard_land_short.CollisionBounds = mr;
             actor_enemy_bodyguard_land_shorter = new Actor(image, SRC_BG_TILE_SIZE, alty + N_PICKUPS, N_PICKUPS, N_PICKUPS, 1);
             actor_enemy_bodyguard_land_shorter.Scale = SRC_GRAPHICS_SCALE;
             actor_enemy_bodyguard_land_shorter.FrameRate = 4;
             actor_enemy_bodyguard_land_shorter.MaxSequences = 1;
-            actor_enemy_bodyguard_land_shorter.NextActor = actor_enemy_minion_surf[0];
+            actor_enemy_bodyguard_land_shorter.NextActor = actor_enemy_bodyguard_surf[0];
             actor_enemy_bodyguard_land_shorter.CollisionBounds = mr;
 
             // mutant
