@@ -38,6 +38,7 @@ namespace com.alremex.jbj
 			t1.NextTween = t2;
 			t1 = new Tween ( 0.5, 1.0, 12, Tween.SmoothEaseIn );
 			t1.MaxIterations = 1;
+			t2.NextTween = t1;
 			t2 = new Tween ( 1.0, 0.9f, 12, Tween.SmoothEaseInOut );
 			t2.MaxIterations = 2;
 			t1.NextTween = t2;
