@@ -497,8 +497,7 @@ namespace com.alremex.jbj
 				JBJGame.Game.ImpactEffect (Math.Abs (this.motion_h.Velocity), Math.Abs (this.motion_v.Velocity / 2));
 				EnemyBones.DisturbBones (block.CLeft, block.CRight, this.motion_h.Velocity);
 			}
-			// This calls base.PushbackLeft, not PushbackRight.
-			if (!base.PushbackLeft (block)) {
+			if (!base.PushbackRight (block)) {
 				return false;
 			}
 			//This sounds like it might be too harsh
