@@ -121,6 +121,7 @@ namespace com.alremex.jbj
 		public void Hide ()
 		{
 			this.countdown = 0;
+			this.current_priority = int.MaxValue;
 			this.hide ();
 		}
 		
