@@ -142,7 +142,7 @@ namespace com.alremex.jbj
             }
             //sprite zero is the left most tile
             this.sprites_ordered[0].loc[HORIZONTAL] += x;
-            this.sprites_ordered[1].loc[VERTICAL] += y;
+            this.sprites_ordered[0].loc[VERTICAL] += y;
 
 
             this.PositionSprites();
@@ -166,7 +166,7 @@ namespace com.alremex.jbj
             for (int i = 1; i < this.n_sprites; i++)
             {
                 this.sprites_ordered[i].loc[HORIZONTAL] = left_pos;
-                this.sprites_ordered[i].loc[VERTICAL] = this.sprites_ordered[1].loc[VERTICAL];
+                this.sprites_ordered[i].loc[VERTICAL] = this.sprites_ordered[0].loc[VERTICAL];
                 left_pos += sprite_width;
             }
 
