@@ -115,7 +115,7 @@ namespace com.alremex.jbj
             switch(id)
             {
                 case EVENT_SHOW: show(); Position(direction); JBJGame.PopIn(this); break;
-                case EVENT_HIDE: hide(); break;
+                case EVENT_HIDE: if(!is_shown) hide(); break;
             }
         }
 
