@@ -325,6 +325,7 @@ namespace com.alremex.jbj
 					wc.Bottom = 0;
 					wc.loc[SX] = loc[SX] - MenuMovie.GameWidth / 2 + Movie.randRange(MenuMovie.GameWidth);
 					wc.loc[SX] = JBJGame.World.ToOnscreenLocation(wc.loc[SX]);
+					JBJGame.World.Pickups.addSprite(wc);
 				}
 			}
 
