@@ -388,7 +388,7 @@ namespace com.alremex.jbj
 			Player player = JBJGame.Game.player;
 
 			// Set lazily if RenderTerrain has not run yet. While no world exists they stay 0, and
-			// the enemy loops below would dereference the null world.
+			// the world item loops below are skipped.
 			if (hscale_factor == 0 && world != null)
 			{
 				hscale_factor = (float)width / (float)world.Width;
@@ -417,6 +417,12 @@ namespace com.alremex.jbj
 			}
 
 			Sprite iterator;
+
+			if (world == null)
+			{
+				g.EndRendering();
+				return;
+			}
 
 			//Render enemies
             for (iterator = world.Enemies.Root; iterator != null; iterator = iterator.next)
