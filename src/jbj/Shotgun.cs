@@ -146,12 +146,12 @@ namespace com.alremex.jbj
 			//	See if the segment of the beam belonging
 			//	to the other side of the current Board
 			//	needs to be checked.
-			if (csprite.loc [0] < csprite.Bounds.Width)
+			if (csprite.loc [0] < Range)
 			{
 				PositionCSprite (1);
 				CheckCollisions ();
 			}
-			if (csprite.loc [0] > JBJGame.World.Width - csprite.Bounds.Width)
+			if (csprite.loc [0] > JBJGame.World.Width - Range)
 			{
 				PositionCSprite (-1);
 				CheckCollisions ();
@@ -182,10 +182,10 @@ namespace com.alremex.jbj
 			switch (Board.Direction)
 			{
 			case Directions.Left:
-				barrel_x = Board.loc [0] + Board.Attachment.loc [0];
+				barrel_x = csprite.loc [0];
 				break;
 			case Directions.Right:
-				barrel_x = Board.loc [0] + Board.Attachment.loc [0];
+				barrel_x = csprite.loc [0];
 				break;
 			}
 
@@ -243,9 +243,9 @@ namespace com.alremex.jbj
 				{
 					if ((s as Character != null) || (s as Bomb != null))
 					{
-						// A cheap horizontal range filter before sorting; the cone test comes
-						// later in CheckCollisionsWith.
-						if (Math.Abs (s.loc [0] - barrel_x) > Range)
+						// A cheap horizontal range filter and the cone test before sorting, so only
+						// sprites inside the blast cone can be hit or shield others.
+						if (Math.Abs (s.loc [0] - barrel_x) > Range || csprite.CollidesWith (s) == null)
 						{
 							s = s.next;
 							continue;
