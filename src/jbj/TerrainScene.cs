@@ -300,9 +300,9 @@ namespace com.alremex.jbj
                         float real_h = h;
                         if (h + block.Right < 0)
                         {
-                            // This compound assignment also changes h itself, so blocks handled
-                            // later in the same call start from the shifted offset.
-                            real_h = h += world.Width;
+                            // Only this block is shifted; h itself stays the same, so blocks
+                            // handled later in the same call start from the unshifted offset.
+                            real_h = h + world.Width;
                         }
                         else if (h + block.Left > MenuMovie.GameWidth)
                         {
