@@ -370,11 +370,17 @@ namespace com.alremex.jbj
 		public override void timerEvent(byte id) {
 			switch(id) {
 				case EVENT_NOT_ENOUGH_CASH:
+					if(state != STATE_NOTENOUGHCASH_DIALOG) {
+						break;
+					}
 					JBJGame.PopIn(sprite_dialog_text);
 					RenderNotEnoughCashDialogButtons();
 					RenderDialogtext("not enough cash to upgrade");
 					break;
 				case EVENT_FULLY_UPGRADED:
+					if(state != STATE_FULLY_UPGRADED_DIALOG) {
+						break;
+					}
 					JBJGame.PopIn(sprite_dialog_text);
 					RenderFullyUpgradedDialogButtons();
 					RenderDialogtext("item is fully upgraded");
