@@ -55,8 +55,8 @@ namespace com.alremex.jbj
         public void Update()
         {
 			// Auto-fire only runs while fire is held, the clip is not spent and the repeat delay
-			// has passed; a clip counts shots, not ammo, so Ammo can go below zero here.
-			if (Automatic && fire_held && shots_since_last_reload < clip_size && DateTime.Now-time_last_fired > RepeatRate) {
+			// has passed; a clip counts shots, and Ammo must also be above zero.
+			if (Automatic && fire_held && shots_since_last_reload < clip_size && Ammo > 0 && DateTime.Now-time_last_fired > RepeatRate) {
 				Fire();
 				time_last_fired = DateTime.Now;
 			}
