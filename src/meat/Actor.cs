@@ -448,13 +448,13 @@ namespace com.alremex.meat
         {
             set
             {
-                // Values at or beyond the frame count are ignored. The current frame is still
-                // clamped against the old or new last_frame, so -1 can push frame to -1.
+                // Values at or beyond the frame count are ignored. The current frame is clamped
+                // only when a last frame is set.
                 if (value <= picture_array.Length - 1)
                 {
                     last_frame = value;
                 }
-                if (frame > last_frame)
+                if (last_frame >= 0 && frame > last_frame)
                 {
                     frame = last_frame;
                 }
@@ -566,19 +566,26 @@ namespace com.alremex.meat
         }
 
         /// <summary>
-        /// Shifts frames down and shrinks the array. frame_delays is not resized, so later delays
-        /// still refer to their old indices.
+        /// Shifts frames and their delays down and shrinks both arrays.
         /// </summary>
         public virtual void removeDrawable(int index)
         {
             for (int i = index; i < picture_array.Length - 1; i++)
             {
                 picture_array[i] = picture_array[i + 1];
+                frame_delays[i] = frame_delays[i + 1];
             }
 
             Drawable[] temp_array = new Drawable[picture_array.Length - 1];
             Array.Copy(picture_array, 0, temp_array, 0, picture_array.Length - 1);
             picture_array = temp_array;
+            int[] temp_delays = new int[picture_array.Length];
+            Array.Copy(frame_delays, 0, temp_delays, 0, picture_array.Length);
+            frame_delays = temp_delays;
+            if (frame != DEAD && frame > picture_array.Length - 1)
+            {
+                frame = picture_array.Length - 1;
+            }
             reset();
         }
 
@@ -675,6 +682,12 @@ namespace com.alremex.meat
                 }
                 last_update_result = false;
                 return false;
+            }
+
+            if (freeze_Renamed)
+            {
+                last_update_result = true;
+                return true;
             }
 
             // A positive per-frame delay overrides frame_rate. For example, a delay of 3 holds the
@@ -832,8 +845,8 @@ namespace com.alremex.meat
 		                InitRandomFrames();
 		            }
         		
-				            // An empty bag marks the end of one random pass. A frozen actor with
-				            // an empty bag would then index an empty list below.
+				            // An empty bag marks the end of one random pass. A frozen actor stops
+				            // here and keeps its last frame.
 				            if(frames_random.Count == 0)
 				            {
 					            if(++bounce_count >= max_sequences && max_sequences != 0xFFFF)
@@ -851,6 +864,8 @@ namespace com.alremex.meat
 					                else
 					                {
 						                freeze();
+						                last_update_result = true;
+						                return true;
 					                }
 					            }
 					            else
@@ -913,10 +928,19 @@ namespace com.alremex.meat
         {
             set
             {
-                // Replacing the frame array resets the frame range. frame_delays keeps its old
-                // length, so it must match the new array.
+                // Replacing the frame array resets the frame range. frame_delays is resized to
+                // match, keeping the delays it already has.
                 frame = 0;
                 picture_array = value;
+                if (value != null && (frame_delays == null || frame_delays.Length != value.Length))
+                {
+                    int[] new_delays = new int[value.Length];
+                    if (frame_delays != null)
+                    {
+                        Array.Copy(frame_delays, 0, new_delays, 0, Math.Min(frame_delays.Length, value.Length));
+                    }
+                    frame_delays = new_delays;
+                }
                 first_frame = 0;
                 last_frame = -1;
                 reset();
@@ -1197,6 +1221,11 @@ namespace com.alremex.meat
             actor.Scale = this.Scale;
             actor.CollisionBounds = this.CollisionBounds;
             actor.Action = this.action;
+            actor.first_frame = this.first_frame;
+            actor.last_frame = this.last_frame;
+            actor.direction = this.direction;
+            actor.visible = this.visible;
+            actor.debug = this.debug;
 
             if (this.sequence_array != null)
             {
