@@ -326,6 +326,7 @@ namespace com.alremex.meat
             c.tween_green = this.tween_green.Clone();
             c.tween_blue = this.tween_blue.Clone();
             c.tween_alpha = this.tween_alpha.Clone();
+            c.current = new MEATColor();
             return c;
         }
     }
