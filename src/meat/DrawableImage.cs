@@ -61,7 +61,7 @@ namespace com.alremex.meat {
 				
 			} else {
 				// its been clipped
-				g.DrawRegion (image, rect_src, 0, loch, locv, 3);
+				g.DrawRegion (image, rect_src, 0, loch + x_shift, locv + y_shift, 3);
 			}
 			return true;
 		}
