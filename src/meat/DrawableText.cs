@@ -314,12 +314,21 @@ namespace com.alremex.meat
 
             while (true)
             {
+                while (curWord != null && !curWord.Equals("\n"))
+                {
+                    if (sb.Length > 0)
+                        sb.Append(' ');
+                    sb.Append(curWord);
+                    curWord = wordEnumeration.HasMoreElements() ? wordEnumeration.NextElement().ToString() : null;
+                }
+
                 DrawableText temp = new DrawableText(sb.ToString());
                 lines.AddElement(temp);
 
                 if (curWord == null)
                     break;
 
+                curWord = wordEnumeration.HasMoreElements() ? wordEnumeration.NextElement().ToString() : null;
                 sb = new StringBuilder();
             }
 
