@@ -52,8 +52,7 @@ namespace com.alremex.meat
 		{
 			/// <summary>
 			/// The squared fields are filled per axis, and the plain fields only by CalculateSqrts
-			/// once the winning axis is known, so only one set of square roots is taken per
-			/// collision.
+			/// once the winning axis is known.
 			/// </summary>
 			internal float halfwidth_a_squared, 
 				     halfwidth_b_squared, 
@@ -584,7 +583,8 @@ namespace com.alremex.meat
 				
 				float distance_between_mids_squared = (mid_p_x-mid_x) * (mid_p_x-mid_x) + (mid_p_y-mid_y) * (mid_p_y-mid_y);
 				
-				float overlap_squared = (float) ( half_a_squared + half_b_squared - distance_between_mids_squared );
+				float overlap_on_axis = (float) ( Math.Sqrt( half_a_squared ) + Math.Sqrt( half_b_squared ) - Math.Sqrt( distance_between_mids_squared ) );
+				float overlap_squared = overlap_on_axis * Math.Abs( overlap_on_axis );
 				
 				if( overlap_squared < min_overlap.overlap_squared )
 				{
