@@ -90,10 +90,10 @@ namespace com.alremex.meat
 		{
 			MEATRectangle rect_1 = this;
 			
-			X = Math.Min( rect_1.X, rect_2.X );
 			float max_x = Math.Max( rect_1.X+rect_1.Width, rect_2.X+rect_2.Width );
-			Y = Math.Min( rect_1.Y, rect_2.Y );
+			X = Math.Min( rect_1.X, rect_2.X );
 			float max_y = Math.Max( rect_1.Y+rect_1.Height, rect_2.Y+rect_2.Height );
+			Y = Math.Min( rect_1.Y, rect_2.Y );
 			
 			Width = max_x-X;
 			Height = max_y-Y;
@@ -233,6 +233,8 @@ namespace com.alremex.meat
 				{
 					frect[key] = value;
 					irect[key] = (int) value;
+					if( key == WIDTH ) Width = value;
+					if( key == HEIGHT ) Height = value;
 				} else
 					throw new Exception( "Illegal Index " + key + " in rectangle." );
 			}
