@@ -156,6 +156,9 @@ namespace com.alremex.meat {
       fp_vector[1] = fp_endpoint[1]-fp_origin[1];
       recal_length = true;
       recal_bounds = true;
+      recal_normal = true;
+      recal_normalized = true;
+      recal_angle = true;
     }
 
     //Angle intensive use with caution
@@ -272,16 +275,14 @@ namespace com.alremex.meat {
 
     //Change in place
     public void Invert() {
-      fp_vector[0] = -fp_vector[0];
-      fp_vector[1] = -fp_vector[1];
+      SetVector(-fp_vector[0],-fp_vector[1]);
       recal_normal = true;
       recal_normalized = true;
     }
 
     public void Normalize() {
       if(recal_normalized) CalculateNormalized();
-      fp_vector[0] = fp_normalized[0];
-      fp_vector[1] = fp_normalized[1];
+      SetVector(fp_normalized[0],fp_normalized[1]);
       fp_length = 1.0f;
     }
 
@@ -449,11 +450,12 @@ namespace com.alremex.meat {
 
     //Reverse the vector
     public void reverse(bool h, bool v) {
+      bool b_recal_length = this.recal_length;
       if(h && v) this.SetVector(-fp_vector[0],-fp_vector[1]);
       else if(h) this.SetVector(-fp_vector[0],fp_vector[1]);
       else if(v) this.SetVector(fp_vector[0],-fp_vector[1]);
       // Sign flips keep the length, so the square root is skipped.
-      this.recal_length = false;
+      this.recal_length = b_recal_length;
     }
 
     //Only Use for Debugging
