@@ -513,8 +513,10 @@ namespace com.alremex.meat
 			hide_notify = false;
 
 			// Blocks until running is cleared; cleanup runs once the loop ends.
+			looping = true;
 			while(running)
 				update();
+			looping = false;
 			cleanup();
 		}
 
@@ -577,7 +579,8 @@ namespace com.alremex.meat
 			height = -1;
 			frames_per_second = 0;
 			running = false;
-			cleanup();
+			if (!looping)
+				cleanup();
 			return true;
 		}
 
@@ -1246,6 +1249,11 @@ namespace com.alremex.meat
 		private bool running;
 
 		/**
+		 * True while run() is looping; run() then calls cleanup itself.
+		 */
+		private bool looping;
+
+		/**
 		 * Provides access to this Movie's main scene.
 		 */
 		internal Scene scene;
@@ -1261,7 +1269,7 @@ namespace com.alremex.meat
 		 */
 		public static int[] rgbToColor(int rgb)
 		{
-			return new int[]{rgb & 0xff0000, rgb & 0x00ff00, rgb & 0x0000ff};
+			return new int[]{(rgb >> 16) & 0xff, (rgb >> 8) & 0xff, rgb & 0x0000ff};
 		}
 
 		/**
