@@ -108,6 +108,7 @@ namespace com.alremex.meat
                 }
 
                 bounds.CopyFrom(value);
+                scratch_bounds.CopyFrom(value);
             }
         }
 
@@ -387,6 +388,7 @@ namespace com.alremex.meat
             }
 
             root = null;
+            foreground = null;
         }
 
 
@@ -953,6 +955,10 @@ namespace com.alremex.meat
                     if (link.next != null)
                     {
                         link.next.last = link.last;
+                    }
+                    else
+                    {
+                        foreground = link.last;
                     }
 
                     if (store == null)
