@@ -528,6 +528,7 @@ namespace com.alremex.meat
             }
             // The angle comes from the move made during this update, that is from old_loc to loc.
             if (set_rotation_by_movement) {
+                calculate_transform_offset = true;
                 movement_vector.MoveOrigin(old_loc[0], old_loc[1]);
                 movement_vector.MoveEndPoint(loc[0], loc[1]);
                 switch (rotation_type) {
@@ -1304,6 +1305,7 @@ namespace com.alremex.meat
                 tween_rotation = null;
                 rotation = value;
                 set_rotation_by_movement = false;
+                calculate_transform_offset = true;
             }
         }
 
@@ -1345,6 +1347,7 @@ namespace com.alremex.meat
                 }
                 tween_scale_x = null;
                 scale_x = value;
+                calculate_transform_offset = true;
             }
         }
 
@@ -1375,6 +1378,7 @@ namespace com.alremex.meat
                 }
                 tween_scale_y = null;
                 scale_y = value;
+                calculate_transform_offset = true;
             }
         }
 
