@@ -80,6 +80,7 @@ namespace com.alremex.meat.gameutil
 			{
 				numDigits = value;
 				max = (int) System.Math.Pow(10, numDigits);
+				var bounds_ = Bounds;
 				bounds[MEATRectangle.WIDTH_VALUE] = digitWidth * numDigits;
 			}
 		}
@@ -115,6 +116,7 @@ namespace com.alremex.meat.gameutil
 				// Superscript sits after the last digit and widens the bounds by its own width.
 				sprite_superscript = new Sprite(actor_superscript);
 				sprite_superscript.Top = Top;
+				var bounds_ = Bounds;
 				bounds[MEATRectangle.WIDTH_VALUE] = digitWidth * numDigits + value.Bounds[MEATRectangle.WIDTH_VALUE];
 			}
 		}
