@@ -41,7 +41,10 @@ namespace com.alremex.meat.input {
 					pe_tracked = pe; 
 				} else {
 					ButtonPressedAndReleased(VirtualButtons.B);
-					released = true;
+					if (!released) {
+						ClearThumbstickLeftValues();
+						EndSwipe();
+					}
 				}
 				break; 
 			case PointerEvent.POINTER_DRAGGED: 
