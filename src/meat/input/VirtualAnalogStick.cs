@@ -197,11 +197,11 @@ namespace com.alremex.meat.input {
 					vpad_hcentre = last_x;
 					MEAT.Platform.Debug("Reset X - sudden movement");
 				}
-				if (ThumbstickLeftY < 0.0f && diff_y >= threshold) {
+				if (ThumbstickLeftY > 0.0f && diff_y >= threshold) {
 					vpad_vcentre = last_y;
 					MEAT.Platform.Debug("Reset Y - sudden movement");
 				}
-				else if (ThumbstickLeftY > 0.0f && diff_y <= -threshold) {
+				else if (ThumbstickLeftY < 0.0f && diff_y <= -threshold) {
 					vpad_vcentre = last_y;
 					MEAT.Platform.Debug("Reset Y - sudden movement");
 				}
