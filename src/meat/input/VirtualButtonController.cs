@@ -150,7 +150,8 @@ namespace com.alremex.meat.input {
 		}
 
 		private void PointerReleasedOnButtons(PointerEvent pe) {
-			VPadButtonReleased(ButtonAtPointerLocation(pe.X, pe.Y), pe);
+			VPadButtonReleased(VirtualButtons.A, pe);
+			VPadButtonReleased(VirtualButtons.B, pe);
 		}
 
 		private void VPadButtonPressed(VirtualButtons button, PointerEvent pe) {
@@ -176,6 +177,7 @@ namespace com.alremex.meat.input {
 		private void VPadButtonReleased(VirtualButtons button, PointerEvent pe) {
 			switch(button) {
 			case VirtualButtons.A:
+				if (!vbutton_a_held) break;
 				vbutton_a_held = false;
 				if (ButtonATap == ButtonAHold) {
 					ButtonReleased(ButtonATap);
@@ -184,6 +186,7 @@ namespace com.alremex.meat.input {
 				} else ButtonReleased(ButtonAHold);
 				break;
 			case VirtualButtons.B:
+				if (!vbutton_b_held) break;
 				vbutton_b_held = false;
 				if (ButtonBTap == ButtonBHold) {
 					ButtonReleased(ButtonBTap);
