@@ -91,7 +91,7 @@ namespace com.alremex.meat.java
         private string ReadJavaUTF()
         {
             // Java modified UTF-8 starts with a 2-byte byte count, not a character count.
-            int utflen = ReadShort();
+            int utflen = ReadShort() & 0xFFFF;
 
             bytearr = new byte[utflen];
             chararr = new char[utflen];
