@@ -134,7 +134,7 @@ namespace com.alremex.meat.motion
 
                 float current_angle = pos[0];
                 if (direction == Directions.Vertical) {
-                    current_angle += 90;
+                    current_angle -= 90;
                     iCurY -= 90;
                 }
 
