@@ -454,7 +454,7 @@ namespace com.alremex.meat.motion
                                 // max.
                                 if (velocity < 0)
                                 {
-                                    pos[CoordinateSpace.X] = max - (pos[CoordinateSpace.X] - old_min);
+                                    pos[CoordinateSpace.X] = max + (pos[CoordinateSpace.X] - old_min);
                                 }
                             }
                             else
