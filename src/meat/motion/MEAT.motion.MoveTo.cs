@@ -73,7 +73,7 @@ namespace com.alremex.meat.motion
                 {
                     // The partner gets the stored y target; x is ignored since it works on the
                     // vertical axis.
-                    partner.Move(stop_y, 0, n_frames, algorithm);
+                    partner.Move(0, stop_y, n_frames, algorithm);
                 }
                 partner.Action = action;
             }
