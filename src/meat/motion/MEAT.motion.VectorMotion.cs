@@ -81,8 +81,8 @@ namespace com.alremex.meat.motion
                 velocity += acceleration;
                 if (velocity > max_velocity) velocity = max_velocity;
                 // Acceleration never reverses the direction; a negative value brings the speed
-                // down to zero and holds it there.
-                if (velocity < 0) velocity = 0;
+                // down to the minimum velocity and holds it there.
+                if (velocity < min_velocity) velocity = min_velocity;
                 vector.Length = velocity;       
             }
             if (gravity != null)
