@@ -321,7 +321,7 @@ namespace com.alremex.meat.particles
                 // Returns the emitter to the pool only once every iteration is spent and its last
                 // particle has died. A permanent emitter stays paused here until EmitParticles is
                 // called again.
-                if (iterations_remaining == 0 && !IsPermanent && particles_active == null)
+                if (iterations_remaining <= 0 && !IsPermanent && particles_active == null)
                 {
                     IsActive = false;
                     sprite = null;
