@@ -42,7 +42,7 @@ namespace com.alremex.meat.particles
         public static int InitialCapacity {
 	        get {return initial_capacity;}
     	    set {
-                // Clearing this flag makes the next update run the debug tests again.
+                // Clearing this flag keeps the next update from running the debug tests.
                 run_debug_tests = false;
     	        initial_capacity = Math.Max(value, initial_capacity);
 
@@ -215,11 +215,11 @@ namespace com.alremex.meat.particles
         }
 
         override public bool update() {
-            // The flag starts false, so the first update runs the debug tests once and then sets
-            // it.
-            if (!run_debug_tests) {
+            // The debug tests run only when the flag has been set, once, and then the flag is
+            // cleared.
+            if (run_debug_tests) {
                 RunDebugTests();
-                run_debug_tests = true;
+                run_debug_tests = false;
             }
 
     	    // The next pointer is saved before each update because an emitter that finishes may
@@ -264,7 +264,7 @@ namespace com.alremex.meat.particles
             // the last particle's settings.
             g.Opacity = 1;
             g.ScaleX = 1;
-            g.ScaleX = 1;
+            g.ScaleY = 1;
             g.Tint = com.alremex.meat.MEATColor.White;
 
             return true;
