@@ -94,7 +94,7 @@ namespace com.alremex.meat.platform.xna
 				if (!playing)
 				{
 					MediaState state = MediaPlayer.State;
-					if (state == MediaState.Paused)
+					if (state == MediaState.Paused && XnaMediaInterface.current_song == song)
 					{
 						// A paused player is resumed as is. The song and loop setting are not
 						// changed on this path.
@@ -208,7 +208,9 @@ namespace com.alremex.meat.platform.xna
 				if (!stopped) {
 					// MediaPlayer.Stop stops whichever song is playing. The stopped flag only
 					// reflects this item's own calls.
-					MediaPlayer.Stop();
+					if (XnaMediaInterface.current_song == song) {
+						MediaPlayer.Stop();
+					}
 					playing = false;
 					stopped = true;
 				}
