@@ -420,7 +420,7 @@ namespace com.alremex.meat.platform.xna
 			rect_src.Width = rect_src_width;
 			rect_src.Height = rect_src_height;
 			// The destination rectangle sets the size, so ScaleX/ScaleY are not used here.
-			spriteBatch.Draw((Texture2D)img.Peer, rect_dest, rect_src, tint_color * opacity, rotation, loc_origin, spriteeffect, 0f);
+			spriteBatch.Draw((Texture2D)img.Peer, rect_dest, rect_src, tint_color * opacity, rotation * DEGREES_TO_RADIANS, loc_origin, spriteeffect, 0f);
 		}
 
 		/// <summary>
