@@ -414,18 +414,18 @@ namespace com.alremex.meat.platform.xna
             thumbstick_right_y = NormalizeThumbstickState(thumbstick_right_y, Directions.Vertical);
             
             // Both sticks drive the same generic direction keys and share one held flag per axis.
-            // The right stick runs second, so it can override or release what the left stick set
-            // in the same frame.
+            // The right stick runs second, so it can override what the left stick set in the same
+            // frame. A centered right stick does not release a direction the left stick holds.
             if (thumbstick_left_h_ke) {
                 GenerateThumbstickKeyEventsH(x);
             }
             if (thumbstick_left_v_ke) {
                 GenerateThumbstickKeyEventsV(y);
             }
-            if (thumbstick_right_h_ke) {
+            if (thumbstick_right_h_ke && (Math.Abs(rx) > ThumbstickThresholdX || !thumbstick_left_h_ke || Math.Abs(x) <= ThumbstickThresholdX)) {
                 GenerateThumbstickKeyEventsH(rx);
             }
-            if (thumbstick_right_v_ke) {
+            if (thumbstick_right_v_ke && (Math.Abs(ry) > ThumbstickThresholdY || !thumbstick_left_v_ke || Math.Abs(y) <= ThumbstickThresholdY)) {
                 GenerateThumbstickKeyEventsV(ry);
             }
         }
@@ -1010,13 +1010,12 @@ namespace com.alremex.meat.platform.xna
         }
 
         /// <summary>
-        /// OpenOrCreate does not truncate, so bytes past the end of what is written stay from the
-        /// previous contents.
+        /// Create truncates an existing file, so no bytes from the previous contents remain.
         /// </summary>
         public Stream WriteToStorage(String name) {
             IsolatedStorageFile file = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
             MEAT.Platform.Debug("AppData is stored in:" + file.ToString());
-            return new IsolatedStorageFileStream(name, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None, 100, file);
+            return new IsolatedStorageFileStream(name, FileMode.Create, FileAccess.Write, FileShare.None, 100, file);
         }
 
         public void EraseStorage(String name) {
