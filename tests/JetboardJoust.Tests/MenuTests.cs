@@ -300,6 +300,25 @@ namespace JetboardJoust.Tests
         }
 
         [Fact]
+        public void ADialogWithOnlyAnOkButtonIgnoresTheKeyOfTheMissingButton()
+        {
+            // Built as the update notice is: a message and "ok" on the right only.
+            bool ok = false;
+            Dialog dialog = new Dialog();
+            dialog.Message = "one button";
+            dialog.RightButton = "ok";
+            dialog.ActionRight = () => ok = true;
+            MenuSteps.Movie.addSprite(dialog);
+            GameHost.Frames(10);
+
+            GameHost.Press(Keys.A);
+            Assert.False(ok);
+            Assert.True(dialog.getFlag(Sprite.ALIVE));
+            dialog.kill();
+            Assert.Equal(MenuMovie.STATE_MAIN_MENU, MenuSteps.Movie.State);
+        }
+
+        [Fact]
         public void TabTogglesFullScreen()
         {
             bool full = GameHost.Game.GraphicsDeviceManager.IsFullScreen;

@@ -303,6 +303,21 @@ namespace JetboardJoust.Tests
                 Assert.True(GameHost.Field<int>(game.Message, "countdown") > 100);
                 Assert.Equal("out of ammo", GameHost.MessageText(game));
                 Assert.Equal(0, game.Hud.Ammo);
+
+                // An automatic weapon held down stops at zero too (the ammo bubble that an empty
+                // pistol brings is taken away first).
+                for (Sprite s = JBJGame.World.Pickups.Root; s != null; s = s.next)
+                    if (s is AmmoBubble)
+                        s.kill();
+                AutomaticPistol automatic = game.GetWeaponFromPlayerState<AutomaticPistol>();
+                game.board.Weapon = automatic;
+                automatic.Ammo = 3;
+                GameHost.Hold(Keys.X);
+                DateTime end = DateTime.Now.AddSeconds(1);
+                while (DateTime.Now < end)
+                    GameHost.Frames(1);
+                GameHost.Release(Keys.X);
+                Assert.Equal(0, automatic.Ammo);
             });
         }
 
@@ -343,6 +358,20 @@ namespace JetboardJoust.Tests
                 GameHost.RunUntil(() => game.board.Weapon == shotgun, 300);
                 Assert.Same(JetBoard.DefaultWeapon, crate.Weapon);
                 Assert.Equal("shotgun", game.Hud.Weapon.Name);
+
+                // Another shotgun board, caught with the shotgun unlocked, drops a new shotgun crate.
+                GameHost.RunUntil(() => (enemy = FirstArrived<EnemySurfer>()) != null, 1200);
+                enemy.Board.Weapon = new Shotgun();
+                dropped = enemy.Board;
+                enemy.TakeDamage(enemy.Health);
+                dropped.loc[0] = game.player.loc[0];
+                dropped.loc[1] = game.player.loc[1];
+                dropped.ResetPreviousPosition();
+                GameHost.Frames(2);
+                bool fresh = false;
+                for (Sprite s = JBJGame.World.Pickups.Root; s != null; s = s.next)
+                    fresh |= s is WeaponCrate && ((WeaponCrate)s).Weapon == shotgun;
+                Assert.True(fresh);
             });
         }
 

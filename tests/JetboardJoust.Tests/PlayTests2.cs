@@ -414,6 +414,15 @@ namespace JetboardJoust.Tests
             Assert.Equal(Directions.Left, detector.Direction);
             Assert.True(detector.getFlag(Sprite.VISIBLE));
 
+            // The bubble comes on screen for a moment and goes again: the detector, hidden as it
+            // came, points to it once more.
+            float off = far.loc[0];
+            far.loc[0] = x + MenuMovie.GameWidth / 4;
+            GameHost.Frames(2);
+            far.loc[0] = off;
+            GameHost.Frames(30);
+            Assert.True(detector.getFlag(Sprite.VISIBLE));
+
             GameHost.BackToMenu();
         }
 
