@@ -483,6 +483,10 @@ namespace JetboardJoust.Tests
             GameHost.Press(Keys.X);
             Assert.Equal(0, G.PlayerState.Level);
             Assert.Equal(cash, G.Cash);
+            // Fire again while the shop still shakes cancels the notice before it shows.
+            GameHost.Press(Keys.X, 5);
+            GameHost.Press(Keys.X);
+            Assert.Equal(0f, GameHost.Field<Sprite>(shop, "sprite_dialog_text").Opacity);
 
             // Right goes to the jetboard, then the pistol; fire and yes buy its next level.
             GameHost.Press(Keys.Right, 45);
