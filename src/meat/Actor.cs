@@ -107,7 +107,7 @@ namespace com.alremex.meat
         /// <summary>
         /// Stop updating the sprite if its crossed the animation threshold
         /// </summary>
-        internal bool freeze_Renamed = false;
+        internal bool frozen = false;
 
         /// <summary>
         /// The number of times the actor has completed a looped animation sequence.
@@ -338,7 +338,7 @@ namespace com.alremex.meat
         /// </summary>
         public virtual void freeze()
         {
-            freeze_Renamed = true;
+            frozen = true;
         }
         
         /// <summary>
@@ -354,7 +354,7 @@ namespace com.alremex.meat
         /// </summary>
         public virtual void thaw()
         {
-            freeze_Renamed = false;
+            frozen = false;
         }
 
         /// <summary>
@@ -684,7 +684,7 @@ namespace com.alremex.meat
                 return false;
             }
 
-            if (freeze_Renamed)
+            if (frozen)
             {
                 last_update_result = true;
                 return true;
@@ -976,7 +976,7 @@ namespace com.alremex.meat
 
                 if (picture_array.Length == 1)
                 {
-                    freeze_Renamed = false;
+                    frozen = false;
                 }
             }
         }
@@ -1045,7 +1045,7 @@ namespace com.alremex.meat
         {
             get
             {
-                return freeze_Renamed;
+                return frozen;
             }
         }
 
@@ -1233,7 +1233,7 @@ namespace com.alremex.meat
                 actor.Sequence = this.sequence_array;
             }
 
-            if (this.freeze_Renamed)
+            if (this.frozen)
             {
                 actor.freeze();
             }
@@ -1324,7 +1324,7 @@ namespace com.alremex.meat
             this.first_frame = 0;
             this.sequence = 0;
             this.sequence_array = null;
-            this.freeze_Renamed = false;
+            this.frozen = false;
             this.bounce_count = 0;
             this.frame_rate = 1;
             this.mode = LOOP;

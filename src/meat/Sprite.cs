@@ -502,7 +502,7 @@ namespace com.alremex.meat
             // When the actor's animation ends, the chained next actor is restarted from its
             // beginning and assigned through the Actor property. That way the observer is told and
             // the old actor can be returned to its pool. With no chained actor, the sprite dies.
-            if (!actor.freeze_Renamed) {
+            if (!actor.frozen) {
                 if (!actor.update(time_stamp)) {
                     Actor next_frame = actor.next_actor;
                     if (next_frame != null) {
