@@ -42,7 +42,7 @@ namespace com.alremex.meat
         private int descent;
 
 
-        private int[] offset_Renamed = new int[2];
+        private int[] offsets = new int[2];
         private MEATColor bgcolor;
         private Vector lines; // the DrawableText s in this array are not actual lines
         private MEATRectangle bounds = new MEATRectangle();
@@ -174,7 +174,7 @@ namespace com.alremex.meat
             if (bgcolor != null)
             {
                 g.SetColor(bgcolor);
-                g.FillRect((int)Math.Round(loch + bounds[0] + offset_Renamed[0]), (int)Math.Round(locv + bounds[1] + offset_Renamed[1]), bounds.IntWidth, bounds.IntHeight);
+                g.FillRect((int)Math.Round(loch + bounds[0] + offsets[0]), (int)Math.Round(locv + bounds[1] + offsets[1]), bounds.IntWidth, bounds.IntHeight);
             }
 
 
@@ -377,8 +377,8 @@ namespace com.alremex.meat
         /// <summary>Sets the offset of this DrawableText</summary>
         private void offset(int x, int y)
         {
-            this.offset_Renamed[0] = x;
-            this.offset_Renamed[1] = y;
+            this.offsets[0] = x;
+            this.offsets[1] = y;
         }
 
 
@@ -400,7 +400,7 @@ namespace com.alremex.meat
             while (en.HasMoreElements())
             {
                 DrawableText t = (DrawableText)en.NextElement();
-                t.offset(offset_Renamed[0], offset_Renamed[1]);
+                t.offset(offsets[0], offsets[1]);
             }
         }
 
