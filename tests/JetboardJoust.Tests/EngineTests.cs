@@ -72,7 +72,7 @@ namespace JetboardJoust.Tests
             float x = (int)JBJGame.Game.player.loc[0];
             Assert.Equal(x, camera.X);
 
-            // A recoil pushes the camera off, as project.cs does; the lerp brings it back each
+            // A recoil pushes the camera off, as Weapon.cs does; the lerp brings it back each
             // frame, never past the player, and lands on it.
             camera.X = x + MenuMovie.GameWidth / 4;
             float last = camera.X;
