@@ -32,9 +32,8 @@ namespace com.alremex.generic
 
             switch (text_type)
             {
-                // In system mode no peer is created, so both peers stay null and every member
-                // below that uses a peer would dereference null.
                 case (TEXT_SYSTEM):
+                    peer_system_text = new DrawableText(text);
                     break;
 
                 case (TEXT_GRAPHICAL):

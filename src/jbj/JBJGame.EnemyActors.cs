@@ -187,6 +187,7 @@ public partial class JBJGame : ArcadeGame
             actor_enemy_mine = new Actor(image, 0, 0, 18, 18, 4);
             actor_enemy_mine.Scale = SRC_GRAPHICS_SCALE;
             actor_enemy_mine.FrameRate = 6;
+            actor_enemy_mine.CollisionBounds = mr;
 
             // ground pilot
             mr = new MEATRectangle((-3 * SRC_GRAPHICS_SCALE), (0 * SRC_GRAPHICS_SCALE), (6 * SRC_GRAPHICS_SCALE), (4 * SRC_GRAPHICS_SCALE));

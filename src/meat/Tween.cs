@@ -154,7 +154,6 @@ namespace com.alremex.meat
                 }
                 else if (action == Actions.Reverse && direction > 0 && current_frame == n_frames) {
                     Duration -= Acceleration;
-                    current_frame -= Acceleration;
 
                     if (max_iterations < int.MaxValue) {
                         iterations++;
@@ -360,10 +359,10 @@ namespace com.alremex.meat
                     cached_value = tween(current_frame - 1, start, stop - start, n_frames - 1);
                 }
                 else if (current_frame == 1) {
-                    cached_value = stop;
+                    cached_value = start;
                 }
                 else {
-                    cached_value = start;
+                    cached_value = stop;
                 }
 
                 cached_frame = current_frame;
@@ -1076,6 +1075,7 @@ namespace com.alremex.meat
             this.cached_value    = 0;
             this.cached_frame    = -1;
             this.started         = false;
+            this.Acceleration    = 0;
         }
 
         public static void InitializePool(int capacity)

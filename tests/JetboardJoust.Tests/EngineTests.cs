@@ -3,6 +3,7 @@ using Xunit;
 using com.alremex.generic;
 using com.alremex.jbj;
 using com.alremex.meat;
+using com.alremex.meat.input;
 using com.alremex.meat.particles;
 
 namespace JetboardJoust.Tests
@@ -86,6 +87,78 @@ namespace JetboardJoust.Tests
             Assert.Equal(x, camera.X);
 
             GameHost.BackToMenu();
+        }
+
+        [Fact]
+        public void ATweenRunsFromItsStartAndTurnsOneFrameInsideItsShortenedEnd()
+        {
+            GameHost.Start();
+            GameHost.NewGame();
+            // Two frames, as MoveTo's short moves at an average speed get: start, then stop.
+            Tween two = new Tween(0, 10, 2);
+            two.Action = Actions.Stop;
+            Assert.Equal(new double[] { 0, 10, 10 }, new[] { two.NextValue, two.NextValue, two.NextValue });
+
+            // Each turn shortens an accelerated tween by its Acceleration; the frame after the far
+            // end is one inside the new end.
+            Tween t = new Tween(0, 9, 10);
+            t.Acceleration = 1;
+            for (int i = 0; i < 10; i++)
+                _ = t.NextValue;
+            Assert.Equal(10, t.CurrentFrame);
+            _ = t.NextValue;
+            Assert.Equal(9, t.Duration);
+            Assert.Equal(8, t.CurrentFrame);
+
+            // A pooled tween handed out again keeps no Acceleration from its last user, which
+            // would shrink three frames below two at the first turn.
+            Tween used = Tween.FromPool(0, 1, 4, Tween.Linear);
+            used.Acceleration = 2;
+            used.PoolRelease();
+            Tween reused = Tween.FromPool(0, 1, 3, Tween.Linear);
+            Assert.Same(used, reused);
+            for (int i = 0; i < 8; i++)
+                _ = reused.NextValue;
+            reused.PoolRelease();
+
+            GameHost.BackToMenu();
+        }
+
+        [Fact]
+        public void ATouchKeepsTheVirtualControlItWentDownOnUntilItLifts()
+        {
+            GameHost.Start();
+            RadialController pad = new RadialController();
+            int w = Movie.width, h = Movie.height;
+
+            // Down on the stick's half, dragged across the middle and lifted on the buttons' half.
+            PointerEvent pe = Touch(pad, null, w / 4, h / 2, PointerEvent.POINTER_PRESSED);
+            Assert.NotEqual(0f, pad.ThumbstickLeftX);
+            Touch(pad, pe, 3 * w / 4, h / 2, PointerEvent.POINTER_MOVED);
+            Touch(pad, pe, 3 * w / 4, h / 2, PointerEvent.POINTER_RELEASED);
+            Assert.Equal(0f, pad.ThumbstickLeftX);
+
+            // Down on a button, slid onto the stick's half and lifted there.
+            pe = Touch(pad, null, 3 * w / 4, h / 2, PointerEvent.POINTER_PRESSED);
+            VirtualButtons b = pad.ButtonHeld(VirtualButtons.A) ? VirtualButtons.A : VirtualButtons.B;
+            Assert.True(pad.ButtonHeld(b));
+            Touch(pad, pe, w / 4, h / 2, PointerEvent.POINTER_MOVED);
+            Touch(pad, pe, w / 4, h / 2, PointerEvent.POINTER_RELEASED);
+            Assert.False(pad.ButtonHeld(b));
+        }
+
+        /// <summary>
+        /// One event of a touch, kept in one PointerEvent as XnaPlatform keeps it.
+        /// </summary>
+        static PointerEvent Touch(TouchController pad, PointerEvent pe, int x, int y, int type)
+        {
+            if (pe == null)
+                pe = new PointerEvent { PointerDownX = x, PointerDownY = y };
+            pe.X = x;
+            pe.Y = y;
+            pe.EventType = type;
+            pad.TouchEvent(pe);
+            return pe;
         }
 
         /// <summary>

@@ -57,6 +57,27 @@ namespace JetboardJoust.Tests
         }
 
         [Fact]
+        public void SystemTextTakesItsTextAndColourAndDraws()
+        {
+            GameHost.Start();
+            GraphicalFont font = new GraphicalFont("/jbj8px.gfnt");
+            GenericDrawableText.text_type = GenericDrawableText.TEXT_SYSTEM;
+            try
+            {
+                GenericDrawableText text = new GenericDrawableText(font, new ParagraphFormat(font.DefaultSpacing, 0, 2, 100), "start game", null);
+                text.Text = "exit game";
+                text.Color = MEATColor.White;
+                text.Fill = true;
+                Assert.True(text.draw(new GlyphLog(), 10, 10));
+                Assert.NotNull(text.Bounds);
+            }
+            finally
+            {
+                GenericDrawableText.text_type = GenericDrawableText.TEXT_GRAPHICAL;
+            }
+        }
+
+        [Fact]
         public void NameEntryCyclesLettersMovesTheCursorAndStopsAtTheMaximum()
         {
             GameHost.Start();

@@ -115,10 +115,11 @@ namespace com.alremex.meat.input
                         return true;
                     }
                     break;
-                // Same test as above, but a move that leaves the centre circle also releases the
-                // centre button so it does not stay held.
+                // A touch that went down in the left half keeps the stick wherever it moves, and a
+                // move that leaves the centre circle also releases the centre button so it does
+                // not stay held.
                 case 2:
-                    if (pe.X < Movie.width / 2)
+                    if (pe.PointerDownX < Movie.width / 2)
                     {
                         if (EventTrappedByButton(pe))
                         {
@@ -133,10 +134,10 @@ namespace com.alremex.meat.input
                         return true;
                     }
                     break;
-                // Lifting a finger in the left half zeroes the stick and releases the centre
-                // button whatever position it was in.
+                // Lifting a finger whose touch went down in the left half zeroes the stick and
+                // releases the centre button whatever position it was in.
                 case 1:
-                    if (pe.X < Movie.width / 2)
+                    if (pe.PointerDownX < Movie.width / 2)
                     {
                         ClearThumbstickLeftValues();
                         ButtonReleased(CentreButton);

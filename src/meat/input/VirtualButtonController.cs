@@ -239,11 +239,11 @@ namespace com.alremex.meat.input {
 		}
 
 		/// <summary>
-		/// Any event on the right half of the screen goes to the buttons, whichever touch it
-		/// belongs to.
+		/// Every event of a touch that went down on the right half of the screen goes to the
+		/// buttons, wherever the finger has moved since.
 		/// </summary>
 		protected bool WillTrapEvent(PointerEvent pe) {
-			return pe.X > Movie.width/2;
+			return pe.PointerDownX > Movie.width/2;
 		}
 	}
 }
